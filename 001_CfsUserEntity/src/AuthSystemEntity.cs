@@ -1,0 +1,37 @@
+using System;
+using Microsoft.WindowsAzure.Storage;
+using Microsoft.WindowsAzure.Storage.Blob;
+using Microsoft.WindowsAzure.Storage.Table;
+using Microsoft.WindowsAzure.Storage.Auth;
+using Microsoft.WindowsAzure.Configuration;
+
+namespace CfsUserEntity
+{
+    /// <summary>
+    /// Azure table row that holds a user's system-level access until ExpireDate. It has no cabinet
+    /// or drawer scope.
+    /// </summary>
+    public class AuthSystemEntity : TableEntity
+    {
+        /// <summary>
+        /// 企業IDを取得または設定します。
+        /// </summary>
+        /// <param name="value">プロパティに設定する値。</param>
+        /// <returns>企業ID。</returns>
+        public string CompanyCode { get; set; }
+
+        /// <summary>
+        /// ユーザーIDを取得または設定します。
+        /// </summary>
+        /// <param name="value">プロパティに設定する値。</param>
+        /// <returns>ユーザーID。</returns>
+        public string UserId { get; set; }
+
+        /// <summary>
+        /// 有効期限を取得または設定します。
+        /// </summary>
+        /// <param name="value">プロパティに設定する値。</param>
+        /// <returns>有効期限。</returns>
+        public DateTime ExpireDate { get; set; }
+    }
+}

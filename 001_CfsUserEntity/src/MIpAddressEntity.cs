@@ -1,0 +1,74 @@
+using Microsoft.WindowsAzure.Storage;
+using Microsoft.WindowsAzure.Storage.Blob;
+using Microsoft.WindowsAzure.Storage.Table;
+using Microsoft.WindowsAzure.Storage.Auth;
+using Microsoft.WindowsAzure.Configuration;
+
+namespace CfsUserEntity
+{
+    /// <summary>
+    /// Allowed IP range for a company. FromIpAddress and ToIpAddress hold the range ends as
+    /// numbers, and Sequence is always 0.
+    /// </summary>
+    public class MIpAddressEntity : TableEntity
+    {
+        /// <summary>
+        /// IPアドレスを取得または設定します。
+        /// </summary>
+        /// <value>IPアドレス。</value>
+        public string IpAddress { get; set; }
+
+        /// <summary>
+        /// 開始IPアドレスを取得または設定します。
+        /// </summary>
+        /// <value>IPアドレスを10進数化した値。</value>
+        public long FromIpAddress { get; set; }
+
+        /// <summary>
+        /// 終了IPアドレスを取得または設定します。
+        /// </summary>
+        /// <value>IPアドレスを10進数化した値。</value>
+        public long ToIpAddress { get; set; }
+
+        /// <summary>
+        /// ＩＰアドレスフラグを取得または設定します。
+        /// </summary>
+        /// <value>ＩＰアドレスフラグ。</value>
+        public int IpAddressFlag { get; set; }
+
+        /// <summary>
+        /// シーケンスを取得または設定します。
+        /// </summary>
+        /// <value>シーケンスは0固定。</value>
+        public int Sequence { get; set; }
+
+        /// <summary>
+        /// MIpAddressEntity 新しいインスタンスの初期化を行います。
+        /// </summary>
+        public MIpAddressEntity() { }
+
+        /// <summary>
+        /// MIpAddressEntity 新しいインスタンスの初期化を行います。
+        /// </summary>
+        /// <param name="companyCode">企業コード</param>
+        /// <param name="defaultIpRowSetting">設定IPアドレス</param>
+        /// <param name="fromIpAddress">開始IPアドレス</param>
+        /// <param name="toIpAddress">終了IPアドレス</param>
+        /// <param name="setIpAddressFlag">IPアドレス指定フラグ</param>
+        public MIpAddressEntity(string companyCode, string defaultIpRowSetting = "0.0.0.0-255.255.255.255", long fromIpAddress = 0, long toIpAddress = 0, int setIpAddressFlag = 0)
+        {
+            // Ip Row Setting
+            this.PartitionKey = companyCode;
+            // The range text is the row key, so each company can have only one row per range
+            // string.
+            this.RowKey = defaultIpRowSetting;
+
+            // Sequence is always 0 for rows created by this constructor.
+            this.Sequence = 0;
+            this.IpAddress = defaultIpRowSetting;
+            this.FromIpAddress = fromIpAddress;
+            this.ToIpAddress = toIpAddress;
+            this.IpAddressFlag = setIpAddressFlag;
+        }
+    }
+}

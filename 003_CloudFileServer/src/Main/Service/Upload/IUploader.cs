@@ -1,0 +1,13 @@
+namespace CloudFileServer.Main.Service.Upload
+{
+    /// <summary>
+    /// クラウドにファイルをアップロードします
+    /// </summary>
+    interface IUploader
+    {
+        /// <summary>
+        /// ファイルをアップロードします。
+        /// </summary>
+        void Upload();
+    }
+}
