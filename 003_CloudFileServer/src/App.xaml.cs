@@ -13,12 +13,9 @@ using System.Net;
 using System.Net.NetworkInformation;
 
 using CloudFileServer.Data;
-using CloudFileServer.Auth;
 using CloudFileServer.Controller;
 using CloudFileServer.Lib.Logger;
-using CloudFileServer.Lib.Message;
 using CloudFileServer.View;
-using CloudFileServer.Stream.Service;
 using CloudFileServer.Export;
 using CloudFileServer.Main.Service;
 

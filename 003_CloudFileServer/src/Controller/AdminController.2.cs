@@ -1,11 +1,4 @@
-using CfsCommon;
-using CfsCommon.Class;
 using CfsUserEntity;
-using NorvaBex.Class;
-using CloudFileServer.Controller.UpdateStrategy;
-using CloudFileServer.Entity;
-using CloudFileServer.Entity.IO;
-using CloudFileServer.pCommon;
 using CloudFileServer.Properties;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,6 @@ using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.CabinetAuthServiceWeb;
 using CloudFileServer.Data;
 using CloudFileServer.Lib;
-using CloudFileServer.Lib.Constants;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Lib.SimpleProgress;
 using Microsoft.WindowsAzure.Storage.Table;

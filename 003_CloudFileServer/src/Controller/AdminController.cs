@@ -10,7 +10,6 @@ using System.Threading;
 using System.Windows;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.Data;
-using CloudFileServer.Lib.Exception;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Lib.SimpleProgress;
 using CloudFileServer.Properties;

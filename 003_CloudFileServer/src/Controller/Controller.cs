@@ -5,16 +5,12 @@ using System.Diagnostics;
 using System.Windows;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.CabinetAuthServiceWeb;
-using CloudFileServer.Constants;
 using CloudFileServer.Data;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Lib.SimpleProgress;
 using CloudFileServer.Properties;
-using CloudFileServer.Shared.CabinetLibrary;
-using CloudFileServer.UserAuthService;
 using Ionic.Zip;
 using CfsUserEntity;
-using CloudFileServer.Shared.UtilityLibrary;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 

@@ -14,7 +14,6 @@ using CloudFileServer.AzureStorage;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.Data;
 using CloudFileServer.Lib;
-using CloudFileServer.Lib.Controls;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Properties;
 using CloudFileServer.CabinetAuthServiceWeb;

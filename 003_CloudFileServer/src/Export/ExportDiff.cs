@@ -8,7 +8,6 @@ namespace CloudFileServer.Export
     using System.Linq;
     using System.Text;
     using System.Threading.Tasks;
-    using CloudFileServer.Lib.Logging;
     using CloudFileServer.Properties;
     
     /// <summary>

@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Interop;
 
 using Microsoft.Win32.SafeHandles;
-using CloudFileServer.WpfCommon;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using CfsUserEntity.Lib.LogOperation;
 using CfsCommon.Data;
 using CfsCommon.Lib;
 using NorvaBex.Lib;

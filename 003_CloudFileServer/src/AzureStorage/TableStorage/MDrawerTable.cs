@@ -3,10 +3,6 @@ using System.Linq;
 using System.Text;
 using CloudFileServer.Data;
 using CloudFileServer.Common;
-using CloudFileServer.Data.Resources;
-using CloudFileServer.Tenant.Business.Kernel;
-using CloudFileServer.ObjectStorage.Business.Kernel;
-using CloudFileServer.Log;
 using CfsUserEntity;
 using Microsoft.WindowsAzure.Storage.Table;
 

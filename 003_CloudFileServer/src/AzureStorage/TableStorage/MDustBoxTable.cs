@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using CloudFileServer.Data;
 using CloudFileServer.Common;
-using CloudFileServer.Data.Resources;
-using CloudFileServer.Log;
 using CfsUserEntity;
 using Microsoft.WindowsAzure.Storage.Table;
 

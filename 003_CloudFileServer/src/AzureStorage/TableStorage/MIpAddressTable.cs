@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using CloudFileServer.Common;
-using CloudFileServer.Data.Resources;
-using CloudFileServer.Tenant.Business.Kernel;
-using CloudFileServer.ObjectStorage.Business.Kernel;
-using CloudFileServer.Log;
 using CfsUserEntity;
 using Microsoft.WindowsAzure.Storage.Table;
 

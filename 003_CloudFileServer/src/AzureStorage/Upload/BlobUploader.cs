@@ -11,7 +11,6 @@ using Microsoft.WindowsAzure.Storage;
 using CfsCommon.Lib;
 using CloudFileServer.Lib.Progress;
 using CloudFileServer.Lib.Logger;
-using CloudFileServer.SyncAndDeleteFileServiceWeb;
 
 namespace CloudFileServer.AzureStorage.Upload
 {

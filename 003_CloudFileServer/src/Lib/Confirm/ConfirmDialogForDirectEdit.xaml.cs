@@ -7,7 +7,6 @@ namespace CloudFileServer.Lib.Confirm
     using System.Windows;
     using System.Windows.Interop;
     using System.Windows.Media.Imaging;
-    using CloudFileServer.Lib.Logging;
 
     #endregion
 

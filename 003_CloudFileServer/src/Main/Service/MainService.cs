@@ -14,7 +14,6 @@ using CloudFileServer.Main.Service.Dto;
 using CloudFileServer.Main.Service.Download;
 using CloudFileServer.Main.Service.Snapshot;
 using CloudFileServer.Properties;
-using CloudFileServer.Service;
 using CloudFileServer.View;
 using CfsUserEntity;
 using CloudFileServer.Export;

@@ -7,7 +7,6 @@ using System.Linq;
 using CloudFileServer.Main.Service.Dto;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.AzureStorage.BlobStorage;
-using CloudFileServer.Bll;
 
 namespace CloudFileServer.Main.Service.Cabinet
 {

@@ -10,7 +10,6 @@ using CloudFileServer.AzureStorage.BlobStorage;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.Main.Service.Dto;
 using CloudFileServer.Main.Service.Size;
-using CloudFileServer.Lib.Log;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Lib.Progress;
 using CloudFileServer.Lib.Confirm;

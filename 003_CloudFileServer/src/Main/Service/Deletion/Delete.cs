@@ -11,7 +11,6 @@ using CloudFileServer.Lib;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Lib.Progress;
 using CloudFileServer.Main.Service.File;
-using CloudFileServer.Main.Service.Subscriber;
 using CloudFileServer.Main.Service.Dto;
 using CfsUserEntity;
 

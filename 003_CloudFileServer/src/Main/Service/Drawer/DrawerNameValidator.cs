@@ -2,16 +2,9 @@ using CloudFileServer.AzureStorage.BlobStorage;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.Lib;
 using CloudFileServer.Lib.Input;
-using CloudFileServer.Lib.Service;
-using CloudFileServer.Lib.View;
 using CloudFileServer.Main.Service.Dto;
-using CloudFileServer.Main.Service.Log;
-using CloudFileServer.Main.Service.Util;
-using CloudFileServer.Main.View;
-using CloudFileServer.Main.View.Control.Misc;
 using CloudFileServer.Properties;
 using CfsUserEntity;
-using CloudFileServer.WebStorage.BlobStorage;
 using System.Collections.Generic;
 using System.Linq;
 

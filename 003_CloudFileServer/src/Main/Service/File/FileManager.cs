@@ -5,7 +5,6 @@ using System.Text;
 using CloudFileServer.AzureStorage.BlobStorage;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.Main.Service.Dto;
-using CloudFileServer.AzureStorage.QueueStorage;
 using CloudFileServer.Properties;
 using CfsUserEntity;
 using System.Diagnostics;

@@ -9,9 +9,7 @@ using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.Data;
 using CloudFileServer.Lib.Input;
 using CloudFileServer.Lib.Progress;
-using CloudFileServer.Exceptions;
 using CloudFileServer.Main.Service.Dto;
-using CloudFileServer.Main.Service.Exceptions;
 using CloudFileServer.Properties;
 
 namespace CloudFileServer.Main.Service.File

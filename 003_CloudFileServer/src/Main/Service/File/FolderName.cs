@@ -3,7 +3,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using CloudFileServer.Lib.Input;
 using CfsUserEntity;
-using CloudFileServer.Exceptions;
 using CloudFileServer.Main.Service.Dto;
 using CloudFileServer.Properties;
 

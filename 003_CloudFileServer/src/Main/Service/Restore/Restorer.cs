@@ -4,7 +4,6 @@ using CloudFileServer.AzureStorage.BlobStorage;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.Lib.Confirm;
 using CloudFileServer.Lib.Const;
-using CloudFileServer.Lib.Global;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Lib.Progress;
 using CloudFileServer.Main.Service.Dto;

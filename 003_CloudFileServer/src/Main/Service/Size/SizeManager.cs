@@ -5,7 +5,6 @@ using CfsUserEntity;
 using CloudFileServer.Main.Service.File;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.Properties;
-using CloudFileServer.Lib.Cipher;
 using CloudFileServer.Main.Service.Dto;
 using CloudFileServer.AzureStorage.BlobStorage;
 using System.IO;

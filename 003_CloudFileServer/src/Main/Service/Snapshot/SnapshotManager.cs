@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CloudFileServer.Main.Service.Dto;
 using CloudFileServer.AzureStorage.BlobStorage;
 using CloudFileServer.Properties;
-using CloudFileServer.Lib.Cipher;
 using CfsUserEntity;
 using CloudFileServer.AzureStorage.TableStorage;
 using Microsoft.WindowsAzure.Storage.Blob;

@@ -3,7 +3,6 @@ using System.Linq;
 using CloudFileServer.AzureStorage.TableStorage;
 using CfsUserEntity;
 using CloudFileServer.AzureStorage.BlobStorage;
-using CloudFileServer.Lib.Cipher;
 
 namespace CloudFileServer.Main.Service.TableLock
 {
