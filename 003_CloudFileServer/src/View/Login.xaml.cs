@@ -655,7 +655,7 @@ namespace CloudFileServer.View
 
         private void radioButtonModeBackup_Checked(object sender, RoutedEventArgs e)
         {
-            Global.IsBackupMode = false;
+            Global.IsBackupMode = true;
         }
 
         private void buttonDeleteDomain_Click(object sender, RoutedEventArgs e)
