@@ -24,7 +24,7 @@ namespace CloudFileServer.Controller
     /// <summary>
     ///     システム管理者コントローラクラス
     /// </summary>
-    public class AdminController : Controller
+    public partial class AdminController : Controller
     {
         #region Constructors and Destructors
 

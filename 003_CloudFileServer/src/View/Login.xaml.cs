@@ -43,8 +43,8 @@ namespace CloudFileServer.View
         public Login()
         {
             this.InitializeComponent();
-            this.DataContext = new CommonView() { Title = Resources.TitleLogin };
-            this.WindowTitle = Global.MakeWindowTitle(Resources.TitleLogin);
+            this.DataContext = new CommonView() { Title = Properties.Resources.TitleLogin };
+            this.WindowTitle = Global.MakeWindowTitle(Properties.Resources.TitleLogin);
 
             // Grid height goes with the collapsed options panel; buttonOption_Click switches
             // between 339 and 407.
@@ -55,7 +55,7 @@ namespace CloudFileServer.View
             // it builds the array.
             if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
             {
-                CfsMessageBox.ShowError(Resources.MsgBoxCaption, Resources.MsgNetworkUnavailable);
+                CfsMessageBox.ShowError(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgNetworkUnavailable);
             }
             else
             {
@@ -156,7 +156,7 @@ namespace CloudFileServer.View
 
                 if (string.IsNullOrEmpty(this.comboBoxDomain.Text.Trim()))
                 {
-                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgNoDomain);
+                    CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgNoDomain);
                     this.IsEnabled = true;
                     this.comboBoxDomain.Focus();
                     return;
@@ -187,13 +187,13 @@ namespace CloudFileServer.View
                 // re-enable the page itself; the finally block does.
                 if (!this.CheckVersion())
                 {
-                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgNewVersionExists);
+                    CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgNewVersionExists);
                     return;
                 }
 
                 if (string.IsNullOrEmpty(this.textBoxId.Text))
                 {
-                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgNoID);
+                    CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgNoID);
                     this.IsEnabled = true;
                     this.textBoxId.Focus();
                     return;
@@ -201,7 +201,7 @@ namespace CloudFileServer.View
 
                 if (string.IsNullOrEmpty(this.passwordBoxPassword.Password))
                 {
-                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgNoPassword);
+                    CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgNoPassword);
                     this.IsEnabled = true;
                     this.passwordBoxPassword.Focus();
                     return;
@@ -211,7 +211,7 @@ namespace CloudFileServer.View
                 // password, and no server call is made.
                 if (!Regex.IsMatch(this.textBoxId.Text, Settings.Default.UserIdRegex))
                 {
-                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByAuthentication);
+                    CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByAuthentication);
                     this.passwordBoxPassword.Password = "";
                     this.IsEnabled = true;
                     this.passwordBoxPassword.Focus();
@@ -248,7 +248,7 @@ namespace CloudFileServer.View
                     {
                         // Any other service fault is shown to the user as an authentication
                         // failure, with the details sent to the error log only.
-                        CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByAuthentication);
+                        CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByAuthentication);
                         this.passwordBoxPassword.Password = "";
                         // ログ出力
                         Logger.SendErrorLog(ex, "****ログイン時エラー****");
@@ -311,7 +311,7 @@ namespace CloudFileServer.View
                         this.passwordBoxPassword.Password = "";
                         this.IsEnabled = true;
                         this.passwordBoxPassword.Focus();
-                        CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByClientTime);
+                        CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByClientTime);
                     }
                     else
                     {
@@ -353,7 +353,7 @@ namespace CloudFileServer.View
                             else
                             {
                                 // パスワードの取得に失敗した場合はログイン成功とせず、エラーにする
-                                CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByAuthentication);
+                                CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByAuthentication);
                                 this.passwordBoxPassword.Password = "";
                                 this.IsEnabled = true;
                                 this.passwordBoxPassword.Focus();
@@ -408,39 +408,39 @@ namespace CloudFileServer.View
                     switch (loginUser.LoginStatusCode)
                     {
                         case LoginStatusCode.LoginFailedByIpFiltering:
-                            CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByIpFiltering);
+                            CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByIpFiltering);
                             // Failures that are not a wrong ID or password clear the streak, so
                             // only consecutive bad-password attempts add up toward a lock.
                             this.continuationFailedByAuthenticationCount = 0;
                             this.lastAuthenticateUserId = null;
                             break;
                         case LoginStatusCode.LoginFailedByMacFiltering:
-                            CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByMacFiltering);
+                            CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByMacFiltering);
                             this.continuationFailedByAuthenticationCount = 0;
                             this.lastAuthenticateUserId = null;
                             break;
                         case LoginStatusCode.LoginFailedByExpiredUserId:
-                            CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByExpiredAccount);
+                            CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByExpiredAccount);
                             this.continuationFailedByAuthenticationCount = 0;
                             this.lastAuthenticateUserId = null;
                             break;
                         case LoginStatusCode.LoginFailedByDoubleLogin:
-                            CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByDoubleLogin);
+                            CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByDoubleLogin);
                             this.continuationFailedByAuthenticationCount = 0;
                             this.lastAuthenticateUserId = null;
                             break;
                         case LoginStatusCode.LoginFailedByIdLock:
-                            CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByAccountLock);
+                            CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByAccountLock);
                             this.continuationFailedByAuthenticationCount = 0;
                             this.lastAuthenticateUserId = null;
                             break;
                         case LoginStatusCode.LoginFailedByIpAndMacFiltering:
-                            CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByIpAndMacFiltering);
+                            CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByIpAndMacFiltering);
                             this.continuationFailedByAuthenticationCount = 0;
                             this.lastAuthenticateUserId = null;
                             break;
                         case LoginStatusCode.LoginFailedByIdOrPassword:
-                            CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByAuthentication);
+                            CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByAuthentication);
 
                             // 不正回数加算
                             if (loginUser.AccountLockCount != 0)
@@ -472,7 +472,7 @@ namespace CloudFileServer.View
                                     bool luckFlg = this.svcClient.LockAccount(Settings.Default.CompanyCode, this.textBoxId.Text);
                                     if (luckFlg)
                                     {
-                                        CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgAccountLock, this.textBoxId.Text, loginUser.AccountLockCount);
+                                        CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgAccountLock, this.textBoxId.Text, loginUser.AccountLockCount);
                                     }
                                 }
                             }
@@ -480,16 +480,16 @@ namespace CloudFileServer.View
                         // Maintenance and backup-specific refusals leave the failure streak as it
                         // is. A bad-password streak therefore survives these results.
                         case LoginStatusCode.Maintaining:
-                            CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgMaintaining);
+                            CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgMaintaining);
                             break;
                         case LoginStatusCode.BackupOptionInvalid:
-                            CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgBackupOptionInvalid);
+                            CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgBackupOptionInvalid);
                             break;
                         case LoginStatusCode.ThereIsNoBackup:
-                            CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgThereIsNoBackup);
+                            CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgThereIsNoBackup);
                             break;
                         default:
-                            CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, Resources.MsgLoginFailedByAuthentication);
+                            CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgLoginFailedByAuthentication);
                             this.continuationFailedByAuthenticationCount = 0;
                             this.lastAuthenticateUserId = null;
                             break;
@@ -601,7 +601,7 @@ namespace CloudFileServer.View
 
             // Message box buttons keep their own labels and are reset here to match the new
             // culture.
-            CfsMessageBox.SetButtonLabel(Resources.ButtonYes, Resources.ButtonNo, Resources.ButtonOk);
+            CfsMessageBox.SetButtonLabel(Properties.Resources.ButtonYes, Properties.Resources.ButtonNo, Properties.Resources.ButtonOk);
 
             // ウィンドウタイトル変更。MainWindowから参照し直さないとInvalidOperationExceptionが発生する場合がある。
             if (Application.Current.MainWindow is BaseWindow)
@@ -663,7 +663,7 @@ namespace CloudFileServer.View
             // A blank server field does nothing and asks nothing.
             if (this.comboBoxDomain.Text.Trim() != "")
             {
-                if (MessageBox.Show(Resources.MsgConfirmDeleteDomain, Resources.MsgBoxCaption, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                if (MessageBox.Show(Properties.Resources.MsgConfirmDeleteDomain, Properties.Resources.MsgBoxCaption, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
                     bool isSelectedDomainStored = false;
                     List<string> updatedDomainList = new List<string>();
@@ -757,7 +757,7 @@ namespace CloudFileServer.View
             {
                 try
                 {
-                    Version currentVersion = System.Deployment.Application.ApplicationDeployment.CurrentDeployment.CurrentVersion;
+                    System.Version currentVersion = System.Deployment.Application.ApplicationDeployment.CurrentDeployment.CurrentVersion;
                     VersionCheckServiceClient  client = WcfServiceClientCreator.GetInstance().CreateVersionCheckServiceClient();
                     string version = client.GetUserVersion();
                     if (version != null)

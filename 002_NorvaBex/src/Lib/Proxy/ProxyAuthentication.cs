@@ -10,6 +10,19 @@ namespace NorvaBex.Lib.Proxy
     public class ProxyAuthentication
     {
         /// <summary>
+        /// プロキシの認証情報の種類（設定値として保存される）
+        /// </summary>
+        public enum CredentialType
+        {
+            /// <summary>ネットワークアカウント</summary>
+            NetworkAccount = 1,
+            /// <summary>既定の資格情報</summary>
+            DefaultCredential = 2,
+            /// <summary>ユーザー名とパスワード</summary>
+            UsernamePassword = 3,
+        }
+
+        /// <summary>
         /// プロキシ認証が必要かどうかの判定処理
         /// </summary>
         /// <param name="ex"></param>

@@ -13,7 +13,14 @@ namespace CloudFileServer.AzureStorage.TableStorage
             get { return "logOperation"; }
         }
 
+        private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(LogOperationTable));
+
         public LogOperationTable(string backupStorageAccountName) : base(backupStorageAccountName) { }
+
+        /// <summary>
+        /// 操作ログはメインのストレージアカウントに書き込む。
+        /// </summary>
+        public LogOperationTable() : this(null) { }
 
         /// <summary>
         /// Insert errors are logged and swallowed so that an operation-log failure never stops the

@@ -237,6 +237,53 @@ namespace CloudFileServer.Lib.Logger
 
 
     }
+
+    /// <summary>
+    /// ローカルログ（LogToLocalの出力先）をクラウドへ送信し、送信できたらローカルログを削除する。
+    /// 送信に失敗した場合は最大10回まで実行し、それでも失敗した場合はローカルログを残して次回に送信する。
+    /// </summary>
+    public static void UploadLocalLog()
+    {
+      // ログインしていない場合はクラウドへ送信できない
+      if (Global.LoginInfoUser == null)
+        return;
+
+      for (int cnt = 0; cnt < 10; cnt++)
+      {
+        try
+        {
+          // 送信が済んでいればローカルログはない
+          if (!System.IO.File.Exists(Global.LocalLogFilePath))
+            return;
+
+          string localLog = System.IO.File.ReadAllText(Global.LocalLogFilePath, System.Text.Encoding.GetEncoding(932));
+          var lat = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
+          // テーブルの文字列項目は64KB（32K文字）までなので、分けて送信する
+          for (int start = 0; start < localLog.Length; start += LOCAL_LOG_UPLOAD_LENGTH)
+          {
+            var lae = new CfsUserEntity.LogApplicationEntity()
+            {
+              PartitionKey = CloudFileServer.Properties.Settings.Default.CompanyCode,
+              RowKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:10}_{1}",
+              DateTime.MaxValue.Ticks - DateTime.Now.Ticks, Guid.NewGuid()),
+              JST_timestamp = DateTime.Now.ToUniversalTime().AddHours(9),
+              Category = "LocalLog",
+              Log = localLog.Substring(start, Math.Min(LOCAL_LOG_UPLOAD_LENGTH, localLog.Length - start))
+            };
+            lat.Add(lae);
+          }
+
+          System.IO.File.Delete(Global.LocalLogFilePath);
+          return;
+        }
+        catch (Exception)
+        {
+        }
+      }
+    }
+
+    // ローカルログを1件で送信する文字数
+    private const int LOCAL_LOG_UPLOAD_LENGTH = 30000;
     #endregion
 
     #region getLocalInformation

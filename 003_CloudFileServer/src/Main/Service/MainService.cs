@@ -8,6 +8,7 @@ using CloudFileServer.Lib.Logger;
 using CloudFileServer.Main.Service.Cabinet;
 using CloudFileServer.Main.Service.Drawer;
 using CloudFileServer.Main.Service.File;
+using FileManager = CloudFileServer.Main.Service.File.FileManager;
 using CloudFileServer.Main.Service.Size;
 using CloudFileServer.Main.Service.DustBox;
 using CloudFileServer.Main.Service.Dto;

@@ -5,7 +5,7 @@ using System.IO;
 using System.Windows;
 using System.Threading;
 using System.Diagnostics;
-using CloudFileServer.Data.BlobCopy;
+using static CloudFileServer.Data.BlobCopy;
 using CloudFileServer.AzureStorage.BlobStorage;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.Main.Service.Dto;

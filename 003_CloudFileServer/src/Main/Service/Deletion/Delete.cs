@@ -11,6 +11,7 @@ using CloudFileServer.Lib;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Lib.Progress;
 using CloudFileServer.Main.Service.File;
+using FileManager = CloudFileServer.Main.Service.File.FileManager;
 using CloudFileServer.Main.Service.Dto;
 using CfsUserEntity;
 

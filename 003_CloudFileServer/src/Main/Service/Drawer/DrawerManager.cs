@@ -152,7 +152,7 @@ namespace CloudFileServer.Main.Service.Drawer
 
             // The drawer operation is logged before the per-grant entries. It is logged as "add
             // with ACL" only when rights were copied.
-            var operationCode = permissionReferenceDrawer != null ? logManagementOperationCode.DrawerAddAndAcl : logManagementOperationCode.DrawerAdd;
+            var operationCode = permissionReferenceDrawer != null ? logManagementOperationCode.DrawerReferenceAdd : logManagementOperationCode.DrawerAdd;
             AddLogManagement(user, cabinet.Code, drawerCode, subDrawerCode, operationCode,
                 parentDrawer == null ? name : string.Format("{0}/{1}", parentDrawer.DrawerName, name));
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CfsUserEntity;
 using CloudFileServer.AzureStorage.BlobStorage;
 using CloudFileServer.AzureStorage.TableStorage;
+using CloudFileServer.Data;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Lib.Progress;
 using CloudFileServer.Main.Service.Dto;
@@ -474,7 +475,7 @@ namespace CloudFileServer.Main.Service.LogicDeletion
                 UserId = this.user.Id,
                 UserName = this.user.Name,
                 SessionId = this.user.SessionId,
-                OperationCode = (int)FileOperation.LogicalDeletionFile,
+                OperationCode = (int)logOperationOperationCode.LogicalDeleteFile,
                 OperationTime = operationTime,
                 CabinetCode = this.drawer.CabinetCode,
                 DrawerCode = this.drawer.DrawerCode,
@@ -507,7 +508,7 @@ namespace CloudFileServer.Main.Service.LogicDeletion
                 UserId = this.user.Id,
                 UserName = this.user.Name,
                 SessionId = this.user.SessionId,
-                OperationCode = (int)FileOperation.LogicalDeletionDir,
+                OperationCode = (int)logOperationOperationCode.LogicalDeleteFolder,
                 OperationTime = operationTime,
                 CabinetCode = this.drawer.CabinetCode,
                 DrawerCode = this.drawer.DrawerCode,

@@ -1,7 +1,7 @@
 using CfsUserEntity;
 using CloudFileServer.AzureStorage.BlobStorage;
 using CloudFileServer.AzureStorage.TableStorage;
-using CloudFileServer.Data.BlobCopy;
+using static CloudFileServer.Data.BlobCopy;
 using CloudFileServer.Lib.Confirm;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Lib.Progress;

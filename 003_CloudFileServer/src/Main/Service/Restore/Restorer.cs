@@ -3,7 +3,7 @@ using NorvaBex.Lib.MessageBox;
 using CloudFileServer.AzureStorage.BlobStorage;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.Lib.Confirm;
-using CloudFileServer.Lib.Const;
+using CloudFileServer.Data;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Lib.Progress;
 using CloudFileServer.Main.Service.Dto;
@@ -1007,7 +1007,7 @@ namespace CloudFileServer.Main.Service.Restore
                 // ログイン中のセッションID
                 SessionId = GlobalUser.SessionId,
                 // ログ出力対象となった操作
-                OperationCode = (int)OperationState.RestoreFile,
+                OperationCode = (int)logOperationOperationCode.RestoreFile,
                 // 戻す時間
                 OperationTime = operationTime,
                 // 操作対象の書庫
@@ -1028,7 +1028,7 @@ namespace CloudFileServer.Main.Service.Restore
         }
 
         /// <summary>
-        /// フォルダ移動の操作ログ出力用のクラスをインスタンス化してリストを追加する
+        /// 戻すフォルダの操作ログ出力用のクラスをインスタンス化してリストを追加する
         /// </summary>
         /// <param name="toDirectoryPath">戻す場所のパス。戻す場所のパスの末尾に"/"がなかったら足してからログクラスのインスタンスをリストへ追加する。</param>
         /// <param name="dirName">戻すディレクトリ名</param>
@@ -1056,7 +1056,7 @@ namespace CloudFileServer.Main.Service.Restore
                 // ログイン中のセッションID
                 SessionId = GlobalUser.SessionId,
                 // ログ出力対象となった操作
-                OperationCode = (int)OperationState.MoveFolder,
+                OperationCode = (int)logOperationOperationCode.RestoreFolder,
                 // 戻す時間
                 OperationTime = operationTime,
                 // 操作対象の書庫

@@ -132,7 +132,7 @@ namespace CloudFileServer.Main.Service.Upload
                         {
                             //書き込む
                             AddUploadFileLog(containerDirPathMap.FirstOrDefault().Value, fileName,
-                                logOperationOperationCode.ファイルの上書きアップロード, (int)stopWatch.ElapsedMilliseconds, blob.Date.Value.ToLocalTime());
+                                logOperationOperationCode.UploadFileAfterEdit, (int)stopWatch.ElapsedMilliseconds, blob.Date.Value.ToLocalTime());
                             //ロック情報を更新する
                             blob.SetAttributeWithRetry();
                             Logger.SendDebugLog(string.Format("****直接編集（ユーザーID：{0}）****", user.Id),
