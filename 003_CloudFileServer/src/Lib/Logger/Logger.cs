@@ -71,15 +71,7 @@ namespace CloudFileServer.Lib.Logger
         if (Global.LoginInfoUser != null)
         {
           // クラウド送信
-          var lae = new CfsUserEntity.LogApplicationEntity()
-          {
-            PartitionKey = CloudFileServer.Properties.Settings.Default.CompanyCode,
-            RowKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:10}_{1}",
-            DateTime.MaxValue.Ticks - DateTime.Now.Ticks, Guid.NewGuid()),
-            JST_timestamp = DateTime.Now.ToUniversalTime().AddHours(9),
-            Category = "Error",
-            Log = errorLog.ToString()
-          };
+          var lae = NewLogApplicationEntity("Error", errorLog.ToString());
 
           var lat = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
           lat.Add(lae);
@@ -123,15 +115,7 @@ namespace CloudFileServer.Lib.Logger
         if (Global.LoginInfoUser != null)
         {
           // クラウド送信
-          var lae = new CfsUserEntity.LogApplicationEntity()
-          {
-            PartitionKey = CloudFileServer.Properties.Settings.Default.CompanyCode,
-            RowKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:10}_{1}",
-            DateTime.MaxValue.Ticks - DateTime.Now.Ticks, Guid.NewGuid()),
-            JST_timestamp = DateTime.Now.ToUniversalTime().AddHours(9),
-            Category = "Debug",
-            Log = debugLog.ToString()
-          };
+          var lae = NewLogApplicationEntity("Debug", debugLog.ToString());
 
           var lat = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
           lat.Add(lae);
@@ -261,16 +245,7 @@ namespace CloudFileServer.Lib.Logger
           // テーブルの文字列項目は64KB（32K文字）までなので、分けて送信する
           for (int start = 0; start < localLog.Length; start += LOCAL_LOG_UPLOAD_LENGTH)
           {
-            var lae = new CfsUserEntity.LogApplicationEntity()
-            {
-              PartitionKey = CloudFileServer.Properties.Settings.Default.CompanyCode,
-              RowKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:10}_{1}",
-              DateTime.MaxValue.Ticks - DateTime.Now.Ticks, Guid.NewGuid()),
-              JST_timestamp = DateTime.Now.ToUniversalTime().AddHours(9),
-              Category = "LocalLog",
-              Log = localLog.Substring(start, Math.Min(LOCAL_LOG_UPLOAD_LENGTH, localLog.Length - start))
-            };
-            lat.Add(lae);
+            lat.Add(NewLogApplicationEntity("LocalLog", localLog.Substring(start, Math.Min(LOCAL_LOG_UPLOAD_LENGTH, localLog.Length - start))));
           }
 
           System.IO.File.Delete(Global.LocalLogFilePath);
@@ -284,6 +259,22 @@ namespace CloudFileServer.Lib.Logger
 
     // ローカルログを1件で送信する文字数
     private const int LOCAL_LOG_UPLOAD_LENGTH = 30000;
+
+    /// <summary>
+    /// クラウド送信用のアプリケーションログを生成する。
+    /// </summary>
+    private static CfsUserEntity.LogApplicationEntity NewLogApplicationEntity(String category, String log)
+    {
+      return new CfsUserEntity.LogApplicationEntity()
+      {
+        PartitionKey = CloudFileServer.Properties.Settings.Default.CompanyCode,
+        RowKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:10}_{1}",
+        DateTime.MaxValue.Ticks - DateTime.Now.Ticks, Guid.NewGuid()),
+        JST_timestamp = DateTime.Now.ToUniversalTime().AddHours(9),
+        Category = category,
+        Log = log
+      };
+    }
     #endregion
 
     #region getLocalInformation
