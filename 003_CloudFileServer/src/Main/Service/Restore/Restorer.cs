@@ -1028,7 +1028,7 @@ namespace CloudFileServer.Main.Service.Restore
         }
 
         /// <summary>
-        /// 戻すフォルダの操作ログ出力用のクラスをインスタンス化してリストを追加する
+        /// フォルダ移動の操作ログ出力用のクラスをインスタンス化してリストを追加する
         /// </summary>
         /// <param name="toDirectoryPath">戻す場所のパス。戻す場所のパスの末尾に"/"がなかったら足してからログクラスのインスタンスをリストへ追加する。</param>
         /// <param name="dirName">戻すディレクトリ名</param>
@@ -1056,7 +1056,7 @@ namespace CloudFileServer.Main.Service.Restore
                 // ログイン中のセッションID
                 SessionId = GlobalUser.SessionId,
                 // ログ出力対象となった操作
-                OperationCode = (int)logOperationOperationCode.RestoreFolder,
+                OperationCode = (int)logOperationOperationCode.MoveFolder,
                 // 戻す時間
                 OperationTime = operationTime,
                 // 操作対象の書庫
