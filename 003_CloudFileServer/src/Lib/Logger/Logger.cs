@@ -71,15 +71,7 @@ namespace CloudFileServer.Lib.Logger
         if (Global.LoginInfoUser != null)
         {
           // クラウド送信
-          var lae = new CfsUserEntity.LogApplicationEntity()
-          {
-            PartitionKey = CloudFileServer.Properties.Settings.Default.CompanyCode,
-            RowKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:10}_{1}",
-            DateTime.MaxValue.Ticks - DateTime.Now.Ticks, Guid.NewGuid()),
-            JST_timestamp = DateTime.Now.ToUniversalTime().AddHours(9),
-            Category = "Error",
-            Log = errorLog.ToString()
-          };
+          var lae = NewLogApplicationEntity("Error", errorLog.ToString());
 
           var lat = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
           lat.Add(lae);
@@ -123,15 +115,7 @@ namespace CloudFileServer.Lib.Logger
         if (Global.LoginInfoUser != null)
         {
           // クラウド送信
-          var lae = new CfsUserEntity.LogApplicationEntity()
-          {
-            PartitionKey = CloudFileServer.Properties.Settings.Default.CompanyCode,
-            RowKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:10}_{1}",
-            DateTime.MaxValue.Ticks - DateTime.Now.Ticks, Guid.NewGuid()),
-            JST_timestamp = DateTime.Now.ToUniversalTime().AddHours(9),
-            Category = "Debug",
-            Log = debugLog.ToString()
-          };
+          var lae = NewLogApplicationEntity("Debug", debugLog.ToString());
 
           var lat = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
           lat.Add(lae);
@@ -236,6 +220,60 @@ namespace CloudFileServer.Lib.Logger
 
 
 
+    }
+
+    /// <summary>
+    /// ローカルログ（LogToLocalの出力先）をクラウドへ送信し、送信できたらローカルログを削除する。
+    /// 送信に失敗した場合は最大10回まで実行し、それでも失敗した場合はローカルログを残して次回に送信する。
+    /// </summary>
+    public static void UploadLocalLog()
+    {
+      // ログインしていない場合はクラウドへ送信できない
+      if (Global.LoginInfoUser == null)
+        return;
+
+      for (int cnt = 0; cnt < 10; cnt++)
+      {
+        try
+        {
+          // 送信が済んでいればローカルログはない
+          if (!System.IO.File.Exists(Global.LocalLogFilePath))
+            return;
+
+          string localLog = System.IO.File.ReadAllText(Global.LocalLogFilePath, System.Text.Encoding.GetEncoding(932));
+          var lat = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
+          // テーブルの文字列項目は64KB（32K文字）までなので、分けて送信する
+          for (int start = 0; start < localLog.Length; start += LOCAL_LOG_UPLOAD_LENGTH)
+          {
+            lat.Add(NewLogApplicationEntity("LocalLog", localLog.Substring(start, Math.Min(LOCAL_LOG_UPLOAD_LENGTH, localLog.Length - start))));
+          }
+
+          System.IO.File.Delete(Global.LocalLogFilePath);
+          return;
+        }
+        catch (Exception)
+        {
+        }
+      }
+    }
+
+    // ローカルログを1件で送信する文字数
+    private const int LOCAL_LOG_UPLOAD_LENGTH = 30000;
+
+    /// <summary>
+    /// クラウド送信用のアプリケーションログを生成する。
+    /// </summary>
+    private static CfsUserEntity.LogApplicationEntity NewLogApplicationEntity(String category, String log)
+    {
+      return new CfsUserEntity.LogApplicationEntity()
+      {
+        PartitionKey = CloudFileServer.Properties.Settings.Default.CompanyCode,
+        RowKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:10}_{1}",
+        DateTime.MaxValue.Ticks - DateTime.Now.Ticks, Guid.NewGuid()),
+        JST_timestamp = DateTime.Now.ToUniversalTime().AddHours(9),
+        Category = category,
+        Log = log
+      };
     }
     #endregion
 

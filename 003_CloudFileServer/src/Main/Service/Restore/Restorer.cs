@@ -3,7 +3,7 @@ using NorvaBex.Lib.MessageBox;
 using CloudFileServer.AzureStorage.BlobStorage;
 using CloudFileServer.AzureStorage.TableStorage;
 using CloudFileServer.Lib.Confirm;
-using CloudFileServer.Lib.Const;
+using CloudFileServer.Data;
 using CloudFileServer.Lib.Logger;
 using CloudFileServer.Lib.Progress;
 using CloudFileServer.Main.Service.Dto;
@@ -1007,7 +1007,7 @@ namespace CloudFileServer.Main.Service.Restore
                 // ログイン中のセッションID
                 SessionId = GlobalUser.SessionId,
                 // ログ出力対象となった操作
-                OperationCode = (int)OperationState.RestoreFile,
+                OperationCode = (int)logOperationOperationCode.RestoreFile,
                 // 戻す時間
                 OperationTime = operationTime,
                 // 操作対象の書庫
@@ -1056,7 +1056,7 @@ namespace CloudFileServer.Main.Service.Restore
                 // ログイン中のセッションID
                 SessionId = GlobalUser.SessionId,
                 // ログ出力対象となった操作
-                OperationCode = (int)OperationState.MoveFolder,
+                OperationCode = (int)logOperationOperationCode.MoveFolder,
                 // 戻す時間
                 OperationTime = operationTime,
                 // 操作対象の書庫
