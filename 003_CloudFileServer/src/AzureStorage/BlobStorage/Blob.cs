@@ -308,7 +308,7 @@ namespace CloudFileServer.AzureStorage.BlobStorage
         {
             try
             {
-                CloudBlockBlob snapshot = this.blob.Snapshot();
+                CloudBlockBlob snapshot = this.blob.CreateSnapshot();
                 return FormatSnapshotTime(snapshot.SnapshotTime.Value);
             }
             catch (StorageException err)
