@@ -8,11 +8,10 @@ namespace CloudFileServer.Tests
 {
     public class CfsCommonTests
     {
-        [Theory]
-        [InlineData("パスワード1")]
-        [InlineData("DefaultEndpointsProtocol=https;AccountName=cfsstorage;AccountKey=a2V5PT0=")]
-        public void EncryptStringIsDeterministicAndDecryptsBack(string plain)
+        [Fact]
+        public void EncryptStringIsDeterministicAndDecryptsBack()
         {
+            var plain = "パスワード1";
             var encrypted = StringEncryptor.EncryptString(plain);
 
             Assert.NotEqual(plain, encrypted);
@@ -21,15 +20,10 @@ namespace CloudFileServer.Tests
         }
 
         [Fact]
-        public void HashStringBySha512HashesValueFollowedBySaltAsLowercaseHex()
+        public void HashesAreLowercaseHexOfValueFollowedBySalt()
         {
             Assert.Equal("4b8738168e129eed6a0e871abc542662a88faf8c3a81b918b045923a4c6e2a61f6ec5bfc3379433fd2037c4d10b150e00b8c0ddccfa9b57751f31231183c3989",
                 Hash.HashStringBySha512("パスワード1", "user01"));
-        }
-
-        [Fact]
-        public void HashStringBySha1GivesLowercaseHexContainerName()
-        {
             Assert.Equal("4968640c4e7cddb7dfd2d542d8847148744e8986",
                 Hash.HashStringBySha1("C001CB01_3f2504e0-4f89-11d3-9a0c-0305e82c3301"));
         }

@@ -77,8 +77,8 @@ namespace CloudFileServer.Tests
                 typed = MultiFactorAuthenticator.DecryptSecretKeyToGenerateTOTP(StringEncryptor.EncryptString(secret));
                 authCode = MultiFactorAuthenticator.DecryptSecretKeyToGenerateTOTP(Global.LoginUser.TwoFactorSecret);
             } while (window != DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 30);
-            Assert.True(authCode.Equals(typed));
-            Assert.False(authCode.Equals(((int.Parse(typed) + 1) % 1000000).ToString("D6")));
+            Assert.Equal(typed, authCode);
+            Assert.NotEqual(((int.Parse(typed) + 1) % 1000000).ToString("D6"), authCode);
 
             Global.AddOperationLog(Global.LoginUser.CompanyCode, Global.LoginUser.UserId, Global.LoginUser.UserName, true,
                 logOperationErrorCode.Succeed, null, null, Global.LoginUser.SessionId,
