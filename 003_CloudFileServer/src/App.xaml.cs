@@ -145,7 +145,10 @@ namespace CloudFileServer
             else
             {
                 //エクスポートデータ退避
-                Global.SaveExportData();
+                if (Global.IsXmlLoaded)
+                {
+                    Global.SaveExportData();
+                }
 
                 LoginController login = new LoginController();
                 login.Logout();

@@ -370,14 +370,14 @@ namespace CloudFileServer.View
                         if (Global.LoginUser.TwoFactorAuthFlag == 0)
                         {
                             // パスワードの変更が必要な場合
-                            if (loginUser.LoginStatusCode == LoginStatusCode.RequirePasswordComplexity)
+                            if (loginUser.LoginStatusCode == LoginStatusCode.InvalidPassword)
                             {
-                                var password = new Password(this, LoginStatusCode.RequirePasswordComplexity);
+                                var password = new Password(this, LoginStatusCode.InvalidPassword);
                                 NavigationService.Navigate(password);
                             }
-                            else if (loginUser.LoginStatusCode == LoginStatusCode.PasswordReuseNotAllowed)
+                            else if (loginUser.LoginStatusCode == LoginStatusCode.PasswordExpired)
                             {
-                                var password = new Password(this, LoginStatusCode.PasswordReuseNotAllowed);
+                                var password = new Password(this, LoginStatusCode.PasswordExpired);
                                 NavigationService.Navigate(password);
                             }
                             else
