@@ -1,3 +1,4 @@
+// Part of the stand-in for the sign-in services: the service contracts it serves.
 using System;
 using System.ServiceModel;
 using CloudFileServer.CabinetAuthServiceWeb;

@@ -1,3 +1,4 @@
+// Part of the stand-in for the sign-in services: the operations it answers from local storage.
 using System;
 using System.Linq;
 using System.ServiceModel;

@@ -1,3 +1,4 @@
+// Part of the stand-in for the sign-in services: its tables in local storage and the seed it loads.
 using System;
 using System.Collections.Generic;
 using System.IO;

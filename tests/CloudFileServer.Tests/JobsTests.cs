@@ -186,7 +186,7 @@ namespace CloudFileServer.Tests
             var session = TableOperation.Retrieve<MSessionEntity>(Company, info.LoginUser.SessionId);
             Assert.NotNull(Raw("mSession").Execute(session).Result);
 
-            // LoginController.Logout (which also clears the WPF clipboard, so Mono cannot load it) deletes the session so
+            // LoginController.Logout deletes the session with this call; Logout itself also clears the WPF clipboard, so Mono cannot load it.
             new MSessionTable(null).Delete(Global.LoginUser.CompanyCode, Global.LoginUser.SessionId);
 
             Assert.Null(Raw("mSession").Execute(session).Result);
