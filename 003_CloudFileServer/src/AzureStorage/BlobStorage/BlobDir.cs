@@ -89,7 +89,7 @@ namespace CloudFileServer.AzureStorage.BlobStorage
             paths.AddRange(blobs
                             .Where(item => item is CloudBlobDirectory)
                             .Select(item => new { item = item, blob = item as CloudBlobDirectory, })
-                            .Select(b => new { b = b, uri = HttpUtility.UrlDecode(b.item.Uri.ToString()), })
+                            .Select(b => new { b = b, uri = Uri.UnescapeDataString(b.item.Uri.ToString()), })
                             .Select(b => new { b = b, name = Path.GetFileName(CloudFileServer.Lib.PathUtil.GetDirectoryName(b.uri)), })
                             .Select(b => this.DirPath + "/" + b.name)
                           );
@@ -121,7 +121,7 @@ namespace CloudFileServer.AzureStorage.BlobStorage
             result.AddRange(blobs
                             .Where(item => item is CloudBlobDirectory)
                             .Select(item => new { item = item, blob = item as CloudBlobDirectory, })
-                            .Select(b => new { b = b, uri = HttpUtility.UrlDecode(b.item.Uri.ToString()), })
+                            .Select(b => new { b = b, uri = Uri.UnescapeDataString(b.item.Uri.ToString()), })
                             .Select(b => new { b = b, name = Path.GetFileName(CloudFileServer.Lib.PathUtil.GetDirectoryName(b.uri)), })
                             .Select(b => new BlobDir(this.ContainerName, this.DirPath + "/" + b.name))
                           );
