@@ -34,9 +34,9 @@ namespace CloudFileServer.AzureStorage.Download
 
             // ダウンロードするBlobのストレージ内パスを指定
             CloudBlockBlob blob = null;
-            // sourcePath must be "container/blob". Any segment after the second is dropped, and a
-            // path with no slash throws IndexOutOfRangeException.
-            string[] pathArray = sourcePath.Split("/".ToCharArray());
+            // sourcePath must be "container/blob". Everything after the first slash is the blob name,
+            // and a path with no slash throws IndexOutOfRangeException.
+            string[] pathArray = sourcePath.Split("/".ToCharArray(), 2);
             string containerName = pathArray[0];
             string blobName = pathArray[1];
 
@@ -60,9 +60,8 @@ namespace CloudFileServer.AzureStorage.Download
             // Blob内のストリーム取得準備
             using (Stream blobStream = blob.OpenRead())
             {
-                // OpenWrite does not truncate. When an existing file is longer than the blob, its
-                // trailing bytes remain.
-                using (Stream filestream = System.IO.File.OpenWrite(targetPath))
+                // Create truncates an existing file, so no bytes from an earlier, longer file remain.
+                using (Stream filestream = System.IO.File.Create(targetPath))
                 {
                     int blockLength = BUFFER_SIZE;
                     byte[] buffer = new byte[blockLength];
@@ -150,7 +149,7 @@ namespace CloudFileServer.AzureStorage.Download
 
             // ダウンロードするBlobのストレージ内パスを指定
             CloudBlockBlob blob = null;
-            string[] pathArray = sourcePath.Split("/".ToCharArray());
+            string[] pathArray = sourcePath.Split("/".ToCharArray(), 2);
             string containerName = pathArray[0];
             string blobName = pathArray[1];
 
