@@ -86,8 +86,8 @@ namespace CloudFileServer.AzureStorage.TableStorage {
       StringBuilder rKeyBuilder = new StringBuilder(cabinetCode);
       rKeyBuilder.Append(CFSConst.DELIMITER_UNDER_SCORE).Append(drawerCode);
 
-      // The range from the prefix up to prefix plus U+FFFF selects every RowKey starting with it,
-      // so the drawer row and all its sub-drawers match. It also matches drawer codes that merely
+      // The range from the prefix up to prefix plus U+FFFF selects every RowKey starting with it.
+      // Of those, only the drawer row and its sub-drawers are kept, not drawer codes that merely
       // start with this one, such as "K02_D030".
       TableQuery<MDrawerEntity> query = new TableQuery<MDrawerEntity>().Where(
         TableQuery.CombineFilters(
@@ -105,7 +105,8 @@ namespace CloudFileServer.AzureStorage.TableStorage {
             rKeyBuilder.ToString() + "\uffff"))));
 
 
-      return this.ExecuteQueryWithRetry(query);
+      return this.ExecuteQueryWithRetry(query)
+        .Where(e => e.RowKey == rKeyBuilder.ToString() || e.RowKey.StartsWith(rKeyBuilder + CFSConst.DELIMITER_UNDER_SCORE)).ToList();
     }
 
     /// <summary>
