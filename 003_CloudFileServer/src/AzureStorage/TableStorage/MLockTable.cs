@@ -38,7 +38,7 @@ namespace CloudFileServer.AzureStorage.TableStorage
                             TableQuery.CombineFilters(
                                 TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.GreaterThanOrEqual, filePath),
                                 TableOperators.And,
-                                TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.LessThan, filePath))));
+                                TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.LessThan, filePath + "\uffff"))));
 
             return base.ExecuteQueryWithRetry<MLockEntity>(query);
         }
