@@ -45,6 +45,7 @@ namespace CloudFileServer.Controller
 
             // The table work runs on this thread while ShowDialog below blocks the UI thread. The
             // finally block's Close is what lets ShowDialog return.
+            Exception workerError = null;
             var th = new Thread((new ThreadStart(() =>
             {
                 // The finally block closes the dialog whether the work completes or throws, so
@@ -278,6 +279,11 @@ namespace CloudFileServer.Controller
                         progDlg.Title = Resources.MsgComplete;
                     });
                 }
+                catch (Exception ex)
+                {
+                    // Kept so the calling thread can raise it after the dialog closes.
+                    workerError = ex;
+                }
                 finally
                 {
                     // プログレスバーを閉じる
@@ -295,6 +301,10 @@ namespace CloudFileServer.Controller
             th.Start();
             // Blocks here until the worker closes the dialog.
             progDlg.ShowDialog();
+            if (workerError != null)
+            {
+                throw workerError;
+            }
 
         }
 
@@ -524,7 +534,7 @@ namespace CloudFileServer.Controller
                         foreach (var newEntity in newAuthDrawerEntity)
                         {
                             // 古い情報の利用者と、新しい情報の利用者が同じか
-                            if (oldAuthDrawerEntity.UserId.Equals(newEntity.UserId) == true)
+                            if (oldAuthDrawerEntity.UserId.Equals(newEntity.UserId) == true && string.Equals(oldAuthDrawerEntity.GroupCode, newEntity.GroupCode))
                             {
                                 deleteFlag = false;
                                 newAuthDrawerEntity.Remove(newEntity);
@@ -595,6 +605,19 @@ namespace CloudFileServer.Controller
                     // 追加、更新判定用に認証グループのユーザーを再度検索する
                     foreach (var groupPermissionData in groupPermissions)
                     {
+                        // AD認証グループが選択されている場合
+                        if (groupPermissionData.GroupType == "1")
+                        {
+                            var mAdGroupUserEntitys = mAdGroupUserTable.SearchByGroupCode(companyCode, groupPermissionData.GroupCode);
+                            foreach (var mAdGroupUserEntity in mAdGroupUserEntitys)
+                            {
+                                var entity = new AuthDrawerEntity(sb.ToString(), groupPermissionData.GroupCode + "_" + mAdGroupUserEntity.UserId,
+                                    companyCode, cabinetCode, drawerCode, subDrawerCode, groupPermissionData.GroupCode,
+                                    mAdGroupUserEntity.UserId, groupPermissionData.Read, groupPermissionData.Write, groupPermissionData.GroupType);
+                                updateAuthDrawerEntity.Add(entity);
+                            }
+                            continue;
+                        }
                         var mCabinetGroupUserEntitys = mCabinetGroupUserTable.Search(companyCode, cabinetCode, groupPermissionData.GroupCode);
                         foreach (var mCabinetGroupUserEntity in mCabinetGroupUserEntitys)
                         {
@@ -618,7 +641,7 @@ namespace CloudFileServer.Controller
                         foreach (var oldAuthDrawerEntity in oldAuthDrawerList)
                         {
                             // 古い情報の利用者と、新しい情報の利用者が同じか
-                            if (updateAuthDrawerEntity1.UserId.Equals(oldAuthDrawerEntity.UserId) == true)
+                            if (updateAuthDrawerEntity1.UserId.Equals(oldAuthDrawerEntity.UserId) == true && string.Equals(updateAuthDrawerEntity1.GroupCode, oldAuthDrawerEntity.GroupCode))
                             {
                                 //読み書き権限　どちらかが変更されていたら
                                 if (oldAuthDrawerEntity.Read != updateAuthDrawerEntity1.Read || oldAuthDrawerEntity.Write != updateAuthDrawerEntity1.Write)
