@@ -138,6 +138,7 @@ namespace CloudFileServer.Controller
             // ADグループの置き換えはスレッドで処理する
             System.Threading.Thread startThread = new System.Threading.Thread(() =>
             {
+                List<MCabinetAdGroupEntity> previousCabinetAdGroups = null;
                 try
                 {
                     MCabinetAdGroupTable cabinetAdGroupTable = new MCabinetAdGroupTable(Global.SelectedBackupGenerationStorageAccountName);
@@ -150,6 +151,7 @@ namespace CloudFileServer.Controller
                     });
 
                     // キャビネットに紐づくグループ情報を削除する
+                    previousCabinetAdGroups = new List<MCabinetAdGroupEntity>(currentCabinetAdGroups);
                     cabinetAdGroupTable.Delete(companyCode, cabinetCode);
                     progDlg.UpdateUI(() =>
                     {
@@ -171,6 +173,7 @@ namespace CloudFileServer.Controller
 
                     // 新しいキャビネットに紐づくADグループを再登録する
                     cabinetAdGroupTable.Add(newCabinetAdGroups);
+                    previousCabinetAdGroups = null;
                     progDlg.UpdateUI(() =>
                     {
                         progDlg.ProgressValue++;
@@ -335,10 +338,32 @@ namespace CloudFileServer.Controller
                         progDlg.Title = Resources.MsgComplete;
                     });
                 }
+                catch (Exception ex)
+                {
+                    Logger.SendErrorLog(ex, "****mCabinetAdGroupの置き換えに失敗した****");
+                    if (previousCabinetAdGroups != null)
+                    {
+                        try
+                        {
+                            MCabinetAdGroupTable restoreTable = new MCabinetAdGroupTable(Global.SelectedBackupGenerationStorageAccountName);
+                            restoreTable.Delete(companyCode, cabinetCode);
+                            restoreTable.Add(previousCabinetAdGroups.Select(e => new MCabinetAdGroupEntity(companyCode + "_" + cabinetCode,
+                                                                                                           e.GroupCode,
+                                                                                                           companyCode,
+                                                                                                           cabinetCode,
+                                                                                                           e.GroupCode,
+                                                                                                           e.BackupAccess)).ToList());
+                        }
+                        catch (Exception restoreEx)
+                        {
+                            Logger.SendErrorLog(restoreEx, "****mCabinetAdGroupの復元に失敗した****");
+                        }
+                    }
+                }
                 finally
                 {
                     // The dialog is closed from the finally block so that ShowDialog returns even
-                    // when a storage call throws. The exception still ends the worker thread and
+                    // when a storage call throws. The exception is logged on the worker thread and
                     // does not reach the caller.
                     progDlg.UpdateUI(() =>
                     {
