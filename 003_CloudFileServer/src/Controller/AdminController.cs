@@ -219,6 +219,10 @@ namespace CloudFileServer.Controller
             // The limit is applied inside SearchCabinetUser, so at most maxAcquisitionNum entries
             // are wrapped here.
             List<MUserEntity> cabinetUsers = this.SearchCabinetUser(companyCode, cabinetCode, maxAcquisitionNum);
+            if (cabinetUsers == null)
+            {
+                return null;
+            }
             var cabinetUserTable = new MCabinetUserTable(Global.SelectedBackupGenerationStorageAccountName);
             // A second lookup, using Search with true rather than the lookup used for membership.
             // A user is flagged true only if this lookup also returns a row for that user ID.
@@ -282,25 +286,43 @@ namespace CloudFileServer.Controller
                         // The member list is replaced wholesale: all existing rows for the cabinet
                         // are deleted, then the full new list is added. Users present both before
                         // and after are therefore rewritten too.
-                        cabinetUserTable.Delete(companyCode, cabinetCode);
-                        progDlg.UpdateUI(
-                            () =>
-                            {
-                                progDlg.ProgressValue++;
-                            });
-
                         List<MCabinetUserEntity> entities = new List<MCabinetUserEntity>();
-                        foreach (var user in users)
+                        try
                         {
-                            // Partition key is companyCode + "_" + cabinetCode and row key is the
-                            // user ID. For example, company "C01" and cabinet "K9" give the
-                            // partition "C01_K9".
-                            MCabinetUserEntity entity = new MCabinetUserEntity(
-                                companyCode + "_" + cabinetCode, user.UserId, companyCode, cabinetCode, user.UserId, user.BackupAccess);
-                            entities.Add(entity);
-                        }
+                            cabinetUserTable.Delete(companyCode, cabinetCode);
+                            progDlg.UpdateUI(
+                                () =>
+                                {
+                                    progDlg.ProgressValue++;
+                                });
 
-                        cabinetUserTable.Add(entities);
+                            foreach (var user in users)
+                            {
+                                // Partition key is companyCode + "_" + cabinetCode and row key is the
+                                // user ID. For example, company "C01" and cabinet "K9" give the
+                                // partition "C01_K9".
+                                MCabinetUserEntity entity = new MCabinetUserEntity(
+                                    companyCode + "_" + cabinetCode, user.UserId, companyCode, cabinetCode, user.UserId, user.BackupAccess);
+                                entities.Add(entity);
+                            }
+
+                            cabinetUserTable.Add(entities);
+                        }
+                        catch (Exception)
+                        {
+                            // Puts the previous members back from the snapshot.
+                            var restoreEntities = new List<MCabinetUserEntity>();
+                            foreach (MCabinetUserEntity oldEntity in cabinetUserEntities)
+                            {
+                                restoreEntities.Add(new MCabinetUserEntity(
+                                    companyCode + "_" + cabinetCode, oldEntity.UserId, companyCode, cabinetCode, oldEntity.UserId, oldEntity.BackupAccess));
+                            }
+
+                            var restoreTable = new MCabinetUserTable(Global.SelectedBackupGenerationStorageAccountName);
+                            restoreTable.Delete(companyCode, cabinetCode);
+                            restoreTable.Add(restoreEntities);
+                            throw;
+                        }
                         progDlg.UpdateUI(
                             () =>
                             {
@@ -485,10 +507,14 @@ namespace CloudFileServer.Controller
                                 progDlg.Title = Resources.MsgComplete;
                             });
                     }
+                    catch (Exception ex)
+                    {
+                        Logger.SendErrorLog(ex, "****mCabinetUserの更新に失敗した****");
+                    }
                     finally
                     {
                         // Runs on success and on exception, so ShowDialog always returns.
-                        // Exceptions from the storage calls are not caught here.
+                        // Exceptions from the storage calls are logged by the catch above.
                         progDlg.UpdateUI(
                             () =>
                             {
