@@ -408,7 +408,13 @@ namespace CloudFileServer.Controller
                 stopwatch.Start();
 
                 //クリップボードをクリアとする
-                Clipboard.Clear();
+                try
+                {
+                    Clipboard.Clear();
+                }
+                catch (System.Runtime.InteropServices.ExternalException)
+                {
+                }
 
                 MSessionTable table = new MSessionTable(null);
                 // The session is keyed by company code and session ID, matching AddSession.
