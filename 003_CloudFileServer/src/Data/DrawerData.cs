@@ -70,6 +70,7 @@ namespace CloudFileServer.Data
             ParentDrawerCode = data.ParentDrawerCode;
             ParentDrawerName = data.ParentDrawerName;
             ContainerName = data.ContainerName;
+            IsSubDrawer = data.IsSubDrawer;
             CanWrite = data.CanWrite;
             IsSelected = data.IsSelected;
             IsExpanded = data.IsExpanded;
