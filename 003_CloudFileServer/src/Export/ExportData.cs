@@ -414,9 +414,11 @@ namespace CloudFileServer.Export
 		public static void Save(List<ExportData> exportDataList)
 		{
 			var savePath = GetFilePath();
+			var originalValues = new List<Tuple<long, long, string>>();
 
 			foreach (var exportData in exportDataList)
 			{
+				originalValues.Add(Tuple.Create(exportData.ExportElapsedTimeTicks, exportData.CheckElapsedTimeTicks, exportData.ZipPassword));
 				exportData.SerializableExportCompleteDataList = new List<ExportFileData>(exportData.ExportCompleteDataList);
 				exportData.SerializableCheckCompleteDataList = new List<ExportFileData>(exportData.CheckCompleteDataList);
 				exportData.SerializableExportCompelteContainerNameList = new List<string>(exportData.ExportCompelteContainerNameList);
@@ -443,9 +445,21 @@ namespace CloudFileServer.Export
 			var xs = new XmlSerializer(typeof(List<ExportData>));
 			// Overwrites the whole file, so jobs absent from the list passed in are no longer
 			// stored.
-			using (var sw = new StreamWriter(savePath, false, Encoding.UTF8))
+			try
 			{
-				xs.Serialize(sw, exportDataList);
+				using (var sw = new StreamWriter(savePath, false, Encoding.UTF8))
+				{
+					xs.Serialize(sw, exportDataList);
+				}
+			}
+			finally
+			{
+				for (int i = 0; i < originalValues.Count; i++)
+				{
+					exportDataList[i].ExportElapsedTimeTicks = originalValues[i].Item1;
+					exportDataList[i].CheckElapsedTimeTicks = originalValues[i].Item2;
+					exportDataList[i].ZipPassword = originalValues[i].Item3;
+				}
 			}
 		}
 
