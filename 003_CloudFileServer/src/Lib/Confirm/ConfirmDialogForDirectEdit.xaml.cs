@@ -65,10 +65,10 @@ namespace CloudFileServer.Lib.Confirm
         }
 
         /// <summary>
-        /// Defaults to the enum's zero value until a button sets it; closing the window without a
+        /// Defaults to No until a button sets it; closing the window without a
         /// button returns that value.
         /// </summary>
-        public ConfirmDialogResult Result;
+        public ConfirmDialogResult Result = ConfirmDialogResult.No;
         #endregion Public Properties
 
         #region Public Methods
