@@ -71,11 +71,11 @@ namespace CloudFileServer.Lib.Confirm
             SystemSounds.Asterisk.Play();
 
             // ダイアログを表示する。
+            Result = ConfirmDialogForSnapshotUpgradeResult.No;
             base.ShowDialog();
 
-            // Closing from the title bar leaves Result unchanged, which on first show is the enum
-            // default. This hides Window.ShowDialog, so a call through a Window reference skips
-            // the sound.
+            // Closing from the title bar leaves Result as No. This hides Window.ShowDialog, so a
+            // call through a Window reference skips the sound.
             return Result;
         }
 
