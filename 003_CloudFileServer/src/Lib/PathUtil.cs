@@ -15,7 +15,7 @@ namespace CloudFileServer.Lib
             
             // 最後のスラッシュの検索
             string pathParsed;
-            pathParsed = Regex.Replace(path, "/$", "");
+            pathParsed = Regex.Replace(path, "[/\\\\]$", "");
             int lastIndexOfSlash = pathParsed.LastIndexOf("/");
 
             // スラッシュがない場合、バックスラッシュを検索
@@ -29,7 +29,7 @@ namespace CloudFileServer.Lib
             else
             { // 深さ１の場合
                 // Cuts the original path at an index found in the trimmed path; the two match up
-                // to that point because only a trailing slash was removed.
+                // to that point because only a trailing slash or backslash was removed.
                 return path.Substring(0, lastIndexOfSlash); // 元からスラッシュがつけられているので
             }
         }
