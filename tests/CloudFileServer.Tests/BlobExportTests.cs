@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using CloudFileServer.AzureStorage.BlobStorage;
 using CloudFileServer.AzureStorage.Download;
 using CloudFileServer.AzureStorage.Upload;
@@ -97,6 +98,8 @@ namespace CloudFileServer.Tests
                 var decrypted = new Decryptor(progress).DecryptStream(blob.DownloadStream(null), Global.CryptPassword);
                 decrypted.Seek(0, SeekOrigin.Begin);
                 Assert.Equal("見積書 v1", new StreamReader(decrypted).ReadToEnd());
+                // Data that does not decrypt with the password is an error, not the bytes decrypted so far.
+                Assert.Throws<CryptographicException>(() => new Decryptor(progress).DecryptStream(blob.DownloadStream(null), "other password"));
 
                 blob.FetchAttributesWithRetry();
                 Assert.Equal("Report A.txt", blob.DispName);

@@ -87,6 +87,7 @@ namespace CloudFileServer.Main.Service.Crypto
             catch (CryptographicException e)
             {
                 Logger.SendErrorLog(e, "****復号化処理でエラー発生（処理中は無視している）****");
+                throw;
             }
             catch (UnauthorizedAccessException e)
             {
@@ -165,6 +166,7 @@ namespace CloudFileServer.Main.Service.Crypto
             catch (CryptographicException e)
             {
                 Logger.SendErrorLog(e, "****復号化処理でエラー発生（処理中は無視している）****");
+                throw;
             }
             catch (UnauthorizedAccessException e)
             {
@@ -209,11 +211,12 @@ namespace CloudFileServer.Main.Service.Crypto
                 ms = new System.IO.MemoryStream();
 
                 using (Stream source = stream)
-                using (Stream source2 = new System.IO.FileStream("C:\\FileExport\\フォルダ\\a.xlsx", FileMode.Create, FileAccess.Write, FileShare.Read))
+                using (Stream source2 = Stream.Null)
                 using (ICryptoTransform streamDecryptor = rijndael.CreateDecryptor())
+                using (ICryptoTransform streamDecryptor2 = rijndael.CreateDecryptor())
                 {
                     CryptoStream cryptoStream = new CryptoStream(ms, streamDecryptor, CryptoStreamMode.Write);
-                    CryptoStream cryptoStream2 = new CryptoStream(source2, streamDecryptor, CryptoStreamMode.Write);
+                    CryptoStream cryptoStream2 = new CryptoStream(source2, streamDecryptor2, CryptoStreamMode.Write);
                     
                     this.progressData.SubMax = source.Length;
                     this.Notify();
@@ -282,6 +285,7 @@ namespace CloudFileServer.Main.Service.Crypto
             catch (CryptographicException e)
             {
                 Logger.SendErrorLog(e, "****復号化処理でエラー発生（処理中は無視している）****");
+                throw;
             }
             catch (UnauthorizedAccessException e)
             {
