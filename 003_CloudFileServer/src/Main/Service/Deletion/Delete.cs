@@ -79,6 +79,7 @@ namespace CloudFileServer.Main.Service.Deletion
 
             Thread thread = new Thread(() =>
             {
+                bool failed = false;
                 try
                 {
                     try
@@ -97,7 +98,7 @@ namespace CloudFileServer.Main.Service.Deletion
                     {   //予期せぬエラー
                         this.UpdateUI(() => this.ui.CloseDialog());
                         Logger.SendErrorLog(e, "****物理削除処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                 }
                 finally
@@ -115,7 +116,7 @@ namespace CloudFileServer.Main.Service.Deletion
                     {   //予期せぬエラー
                         this.UpdateUI(() => this.ui.CloseDialog());
                         Logger.SendErrorLog(e, "****物理削除後の容量更新処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
 
                     try
@@ -131,12 +132,12 @@ namespace CloudFileServer.Main.Service.Deletion
                     {   //予期せぬエラー
                         this.UpdateUI(() => this.ui.CloseDialog());
                         Logger.SendErrorLog(e, "****物理削除後の操作ログ書き込み処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                 }
 
                 //ダイアログの完了を呼ぶ
-                this.UpdateUI(() => this.ui.Complete());
+                if (!failed) this.UpdateUI(() => this.ui.Complete());
             });
             //スレッドのカルチャ情報をメインスレッドとする
             thread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
