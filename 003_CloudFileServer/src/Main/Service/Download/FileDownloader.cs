@@ -42,6 +42,7 @@ namespace CloudFileServer.Main.Service.Download
         private LogBackupOperationEntity logEntityForBackup;
 
         protected bool isCanceled = false;
+        protected bool isAccessFailed = false;
 
         private static string cryptPassword = Global.CryptPassword;
 
@@ -246,6 +247,7 @@ namespace CloudFileServer.Main.Service.Download
                     }
                     catch (CantAccessFileException e)
                     {
+                        isAccessFailed = true;
                         CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, e.Message);
                     }
                     finally
@@ -360,7 +362,7 @@ namespace CloudFileServer.Main.Service.Download
 
     /// <summary>
     /// Download for direct editing: the blob is locked for the user before the download, and the
-    /// lock is released again only if the user cancels.
+    /// lock is released again if the user cancels or the download fails.
     /// </summary>
     class FileDownloaderWithLock : FileDownloader
     {
@@ -394,6 +396,7 @@ namespace CloudFileServer.Main.Service.Download
                 var thread = new System.Threading.Thread(new ThreadStart(() =>
                 {
                     bool isLocked = false;
+                    bool isDownloaded = false;
 
                     try
                     {
@@ -415,6 +418,7 @@ namespace CloudFileServer.Main.Service.Download
                         }
 
                         DownloadFile();
+                        isDownloaded = !isAccessFailed;
                         Logger.SendDebugLog(string.Format("****直接編集（ユーザーID：{0}）****", user.Id),
                             string.Format("{0}のダウンロード完了", blob.DispName));
 
@@ -433,16 +437,18 @@ namespace CloudFileServer.Main.Service.Download
                         }
 
                         // Unlike the base class, Complete is called inside try, so after a handled
-                        // warning the dialog is not completed here.
+                        // warning the dialog is completed in the catch blocks.
                         UpdateUI(() => ui.Complete());
                     }
                     catch (NotFoundException e)
                     {
                         CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, e.Message);
+                        UpdateUI(() => ui.Complete());
                     }
                     catch (SizeOverException e)
                     {
                         CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, e.Message);
+                        UpdateUI(() => ui.Complete());
                     }
                     finally
                     {
@@ -464,9 +470,9 @@ namespace CloudFileServer.Main.Service.Download
                         }
                         
                         
-                        // The lock is released only on cancel; after a successful download it
+                        // The lock is released on cancel or failure; after a successful download it
                         // stays set while the user edits the file.
-                        if (isCanceled && isLocked)
+                        if ((isCanceled || !isDownloaded) && isLocked)
                         {
                             blob.LockType = null;
                             blob.LockUser = null;
