@@ -131,9 +131,10 @@ namespace CloudFileServer.Tests
                 Insert(new MDrawerTable(null), new MDrawerEntity { PartitionKey = Company, RowKey = rowKey, CompanyCode = Company, CabinetCode = cabinet, DrawerCode = drawer, DrawerName = drawer, ContainerName = Hash.HashStringBySha1(Company + rowKey) });
             }
             Insert(new AuthDrawerTable(null), new AuthDrawerEntity(Key(Company, cabinet, "DRA"), "_" + reader, Company, cabinet, "DRA", null, null, reader, true, false, null));
-            // DRA's top folder holds folder F1, which holds F2.
+            // DRA's top folder holds folders F1 and E0, stored in that order; F1 holds F2.
             string top = Hash.HashStringBySha1(Company + Key(cabinet, "DRA")), f1 = Guid.NewGuid().ToString(), f2 = Guid.NewGuid().ToString();
-            foreach (var dir in new[] { new[] { top, "$root", "DRA" }, new[] { f1, top, "F1" }, new[] { f2, f1, "F2" } })
+            string e0 = "ffffffff" + Guid.NewGuid().ToString().Substring(8);
+            foreach (var dir in new[] { new[] { top, "$root", "DRA" }, new[] { f1, top, "F1" }, new[] { e0, top, "E0" }, new[] { f2, f1, "F2" } })
             {
                 Insert(new MDirectoryTable(null), new MDirectoryEntity { PartitionKey = Key(Company, cabinet, "DRA"), RowKey = dir[0], CompanyCode = Company, CabinetCode = cabinet, DrawerCode = "DRA", ContainerName = dir[0], TopContainerName = top, ParentContainerName = dir[1], FolderName = dir[2] });
             }
@@ -153,7 +154,9 @@ namespace CloudFileServer.Tests
             Assert.Equal("DRA", drawerList.Single().DrawerCode);
             Assert.False(drawerList[0].CanWrite);
 
-            Assert.Equal(new[] { "F1" }, svc.GetDirList(Global.UserDto, drawerList[0], top).Select(f => f.Name));
+            Assert.Equal(new[] { "E0", "F1" }, svc.GetDirList(Global.UserDto, drawerList[0], top).Select(f => f.Name));
+            // The folder tree lists them by name too.
+            Assert.Equal(new[] { "E0", "F1" }, svc.GetFolderList(Global.UserDto, drawerList[0], top).Single().SubFolders.Select(f => f.Name));
             var inF1 = svc.GetDirList(Global.UserDto, drawerList[0], f1);
             Assert.True(inF1[0].IsParentDir);
             Assert.Equal(top, inF1[0].ParentContainerName);

@@ -545,9 +545,10 @@ namespace CloudFileServer.Main.Service.File
         public List<FolderDto> GetFolderListAndSort(UserDto user, DrawerDto drawer, string containerName, bool flag = true)
         {
             List<FolderDto> folderDtos = GetFolderList(user, drawer, containerName, flag);
-            // This sort only orders the top-level list, which holds just the drawer root entry;
-            // the subfolders under it stay in the order the table returned them.
+            // The top-level list holds just the drawer root entry, so the subfolders under it are
+            // sorted by name as well.
             folderDtos = folderDtos.OrderBy(entity => entity.Name).ToList();
+            folderDtos[0].SubFolders = folderDtos[0].SubFolders.OrderBy(entity => entity.Name).ToList();
             return folderDtos;
         }
 
