@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using CfsUserEntity;
 using NorvaBex;
@@ -53,25 +54,35 @@ namespace CloudFileServer.Main.Service.File
 
             // The search runs on its own thread so the UI thread stays free to show the modal
             // dialog and pump the Invoke calls made by UpdateUI.
+            Exception searchError = null;
             var thread = new Thread(() =>
             {
-                // Replaces the list created above, so the caller only sees results once this
-                // assignment has happened.
-                fileSearchResults = SearchFile(this.drawer, this.containerName, this.searchDirPath, this.searchContainerPath, this.searchFileName);
-
-                // 指定したドロワーの配下にあるドロワー内検索を行う
-                if (isContainSubDrawer)
+                try
                 {
-                    // Only the direct sub-drawers are searched, each from its container root, so
-                    // their hits report "/" as Location and ContainerPath.
-                    foreach (var subDrawer in drawer.SubDrawers)
+                    // Replaces the list created above, so the caller only sees results once this
+                    // assignment has happened.
+                    fileSearchResults = SearchFile(this.drawer, this.containerName, this.searchDirPath, this.searchContainerPath, this.searchFileName);
+
+                    // 指定したドロワーの配下にあるドロワー内検索を行う
+                    if (isContainSubDrawer)
                     {
-                        fileSearchResults.AddRange(SearchFile(subDrawer, subDrawer.ContainerName, "", "/", this.searchFileName));
+                        // Only the direct sub-drawers are searched, each from its container root, so
+                        // their hits report "/" as Location and ContainerPath.
+                        foreach (var subDrawer in drawer.SubDrawers)
+                        {
+                            fileSearchResults.AddRange(SearchFile(subDrawer, subDrawer.ContainerName, "", "/", this.searchFileName));
+                        }
                     }
                 }
-
-                // UI
-                UpdateUI(() => ui.Complete());
+                catch (Exception ex)
+                {
+                    searchError = ex;
+                }
+                finally
+                {
+                    // UI
+                    UpdateUI(() => ui.Complete());
+                }
             });
             thread.Start();
 
@@ -85,10 +96,20 @@ namespace CloudFileServer.Main.Service.File
             }
 
             // Gives the worker a short grace period after the dialog closes; if it is still
-            // running it is told to cancel and whatever has been collected so far is returned.
+            // running it is told to cancel, it is waited for, and whatever has been collected so
+            // far is returned.
             Thread.Sleep(500);
             if (thread.IsAlive)
                 Cancel();
+
+            while (!thread.Join(50))
+            {
+                if (ui.Dispatcher.CheckAccess())
+                    ui.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => { }));
+            }
+
+            if (searchError != null)
+                ExceptionDispatchInfo.Capture(searchError).Throw();
 
             return fileSearchResults;
         }
