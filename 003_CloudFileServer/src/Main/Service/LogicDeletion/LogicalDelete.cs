@@ -141,6 +141,7 @@ namespace CloudFileServer.Main.Service.LogicDeletion
             // the dialog belongs to the UI thread.
             var logicalDeleteThread = new Thread(() =>
             {
+                var failed = false;
                 try
                 {
                     // The main bar counts one step per selected entry, including parent-directory
@@ -167,11 +168,11 @@ namespace CloudFileServer.Main.Service.LogicDeletion
                 }
                 catch (Exception ex)
                 {
-                    // The dialog is closed before rethrowing so that ShowDialog returns. Otherwise
+                    // The dialog is closed so that ShowDialog returns. Otherwise
                     // the UI thread would stay blocked behind the modal dialog.
                     this.UpdateUI(() => this.ui.CloseDialog());
                     Logger.SendErrorLog(ex, "****論理削除処理で予期せぬエラー****");
-                    throw;
+                    failed = true;
                 }
                 finally
                 {
@@ -189,12 +190,12 @@ namespace CloudFileServer.Main.Service.LogicDeletion
                     {
                         this.UpdateUI(() => this.ui.CloseDialog());
                         Logger.SendErrorLog(ex, "****論理削除後の操作ログ書き込み処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                 }
                 // This is reached after a completed, cancelled or not-found run. It is not reached
-                // when an unexpected error is rethrown.
-                this.UpdateUI(() => this.ui.Complete());
+                // when an unexpected error occurs.
+                if (!failed) this.UpdateUI(() => this.ui.Complete());
             });
 
             // The worker takes the caller's cultures so that resource strings and formatting match
@@ -540,7 +541,6 @@ namespace CloudFileServer.Main.Service.LogicDeletion
 
             foreach (var subMdir in subMdirs)
             {
-                if (this.isCanceled) return;
                 this.DeleteMPathInfo(subMdir, folderPath);
             }
 
