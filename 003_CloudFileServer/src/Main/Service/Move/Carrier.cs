@@ -375,11 +375,10 @@ namespace CloudFileServer.Main.Service.Move
                     Blob source = new Blob(sourceFile.ParentContainerName, sourceFile.Name);
                     if (source.ExistsWithRetry())
                     {
-                        // If doOverwrite is true, every file is taken without asking. If it is
-                        // false, the file is skipped without a prompt. Only when it is null is
-                        // CheckOverwrite asked. A skipped file still advances the main progress
-                        // counter below.
-                        if ((doOverwrite == true) || ((doOverwrite == null) && CheckOverwrite(sourceFile.Name, targetContainer, sourceFile.Name, true)))
+                        // CheckOverwrite is asked for every file. When doOverwrite is already set,
+                        // a conflicting file takes that answer without a prompt. A skipped file
+                        // still advances the main progress counter below.
+                        if (CheckOverwrite(sourceFile.Name, targetContainer, sourceFile.Name, true))
                         {
                             //ファイルのプロパティ情報取得
                             source.FetchAttributesWithRetry();
@@ -663,7 +662,8 @@ namespace CloudFileServer.Main.Service.Move
                         // An existing target blob is replaced. If it is locked,
                         // FileLockedException aborts the whole move, which ends in the warning
                         // handler with the items already moved staying moved.
-                        if (deleteBlob.ExistsWithRetry())
+                        bool targetExisted = deleteBlob.ExistsWithRetry();
+                        if (targetExisted)
                         {
                             //ファイルの再読み込みする
                             deleteBlob.FetchAttributesWithRetry();
@@ -734,7 +734,7 @@ namespace CloudFileServer.Main.Service.Move
                         int subtractionMinusFile = 1;
 
                         Blob targetBlob = new Blob(CopiedFolder.ContainerName, blob.Name);
-                        if (targetBlob.ExistsWithRetry())
+                        if (targetExisted)
                         {
                             targetBlob.FetchAttributesWithRetry();
 
@@ -745,7 +745,7 @@ namespace CloudFileServer.Main.Service.Move
                             }
                             else
                             {
-                                beforeFileSize = targetBlob.Size;
+                                beforeFileSize = deleteBlob.Size;
                                 subtractionMinusFile = 0;
                             }
                         }
