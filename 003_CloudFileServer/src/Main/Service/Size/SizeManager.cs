@@ -187,6 +187,10 @@ namespace CloudFileServer.Main.Service.Size
                                 FileDto childDto = new FileDto
                                 {
                                     Name = childEntity.FolderName,
+                                    CompanyCode = dto.CompanyCode,
+                                    CabinetCode = dto.CabinetCode,
+                                    DrawerCode = dto.DrawerCode,
+                                    SubDrawerCode = dto.SubDrawerCode,
                                     ContainerName = childEntity.ContainerName,
                                     ParentContainerName = childEntity.ParentContainerName,
                                     IsFile = false,
@@ -195,8 +199,8 @@ namespace CloudFileServer.Main.Service.Size
                                 childFiles.Add(childDto);
                             }
 
-                            // The children are built without company or drawer codes, so the
-                            // recursive call searches with those values empty.
+                            // The children carry the parent's company, cabinet and drawer codes,
+                            // so the recursive call searches the same partition.
                             addtionSize += GetAdditionFileSize(user, drawer, childFiles);
                         }
                     }
