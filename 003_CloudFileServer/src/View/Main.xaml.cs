@@ -1137,6 +1137,8 @@ namespace CloudFileServer.View
                         List<FileDto> files = svc.GetFileList(Global.UserDto, export.Drawer, export.ContainerName, null);
                         svc.DownloadForExport(Global.UserDto, export.Drawer, files, null, export.ExportDirectoryPath, null, this, export);
                     });
+                    // コンテナ全体を一度だけダウンロードする
+                    break;
                 }
             }
             else
