@@ -88,10 +88,10 @@ namespace CloudFileServer.Lib.Confirm
         }
 
         /// <summary>
-        /// Set by the button handlers before Close; ShowDialog returns whatever value it holds when
-        /// the window closes.
+        /// Set by the button handlers before Close; closing the window without a button leaves
+        /// No.
         /// </summary>
-        public ConfirmDialogResult Result;
+        public ConfirmDialogResult Result = ConfirmDialogResult.No;
         #endregion Public Properties
 
         #region Public Methods
