@@ -173,6 +173,7 @@ namespace CloudFileServer.Main.Service.Copy
             // resources match the UI.
             Thread t = new Thread(() =>
             {
+                bool failed = false;
                 try
                 {
                     try
@@ -200,12 +201,11 @@ namespace CloudFileServer.Main.Service.Copy
                     }
                     catch (Exception e)
                     {
-                        // The dialog is closed before rethrowing, so ShowDialog returns. The
-                        // exception is then thrown on the worker thread.
+                        // The dialog is closed so that ShowDialog returns.
                         UpdateUI(() => ui.CloseDialog());
                         // 予期せぬエラー
                         Logger.SendErrorLog(e, "****コピー処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                 }
                 finally
@@ -224,7 +224,7 @@ namespace CloudFileServer.Main.Service.Copy
                         UpdateUI(() => ui.CloseDialog());
                         // 予期せぬエラー
                         Logger.SendErrorLog(e, "****コピー後の容量更新処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
 
                     // ログ情報を書き込み
@@ -241,12 +241,12 @@ namespace CloudFileServer.Main.Service.Copy
                         UpdateUI(() => ui.CloseDialog());
                         // 予期せぬエラー
                         Logger.SendErrorLog(e, "****コピー後の操作ログ書き込み処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                 }
 
-                // This is reached only when nothing in the finally block threw.
-                UpdateUI(() => ui.Complete());
+                // After an unexpected error the dialog is already closed.
+                if (!failed) UpdateUI(() => ui.Complete());
             });
             t.CurrentCulture = Thread.CurrentThread.CurrentCulture;
             t.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;

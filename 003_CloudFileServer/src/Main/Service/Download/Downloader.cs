@@ -438,7 +438,6 @@ namespace CloudFileServer.Main.Service.Download {
                     CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, msg.Message);
                 } catch (Exception ex) {
                     Logger.SendErrorLog(ex, "****ダウンロード処理で予期せぬエラー****");
-                    throw;
                 }
             }));
             // The worker thread copies the caller's culture so that messages and formatting match
@@ -489,7 +488,6 @@ namespace CloudFileServer.Main.Service.Download {
                     CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, msg.Message);
                 } catch (Exception ex) {
                     Logger.SendErrorLog(ex, "****チェック処理で予期せぬエラー****");
-                    throw;
                 }
 
             }));

@@ -104,6 +104,7 @@ namespace CloudFileServer.Main.Service.Download
 
             var thread = new System.Threading.Thread(new ThreadStart(() =>
             {
+                bool failed = false;
                 try
                 {
                     long needFreeSpace = sourceFile.Size;
@@ -137,12 +138,12 @@ namespace CloudFileServer.Main.Service.Download
                 }
                 catch (Exception ex)
                 {
-                    // The dialog is closed before rethrowing; otherwise the modal ShowDialog on
-                    // the UI thread would never return.
+                    // The dialog is closed here; otherwise the modal ShowDialog on the UI thread
+                    // would never return.
                     UpdateUI(() => ui.CloseDialog());
 
                     Logger.SendErrorLog(ex, "****ダウンロード処理で予期せぬエラー****");
-                    throw;
+                    failed = true;
                 }
                 finally
                 {
@@ -175,13 +176,13 @@ namespace CloudFileServer.Main.Service.Download
                         UpdateUI(() => ui.CloseDialog());
 
                         Logger.SendErrorLog(ex, "****ダウンロード後の操作ログ書き込み処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                 }
 
-                // Complete is reached only when no exception escapes, including after a handled
-                // warning, so the dialog can always be closed.
-                UpdateUI(() => ui.Complete());
+                // Complete also follows a handled warning; after an unexpected error the dialog is
+                // already closed.
+                if (!failed) UpdateUI(() => ui.Complete());
             }));
             // The worker thread copies the caller's culture so that resource strings and
             // formatting match the UI thread.
@@ -450,6 +451,11 @@ namespace CloudFileServer.Main.Service.Download
                         CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, e.Message);
                         UpdateUI(() => ui.Complete());
                     }
+                    catch (Exception ex)
+                    {
+                        UpdateUI(() => ui.CloseDialog());
+                        Logger.SendErrorLog(ex, "****ダウンロード処理で予期せぬエラー****");
+                    }
                     finally
                     {
                         //操作ログ書き込み
@@ -466,7 +472,6 @@ namespace CloudFileServer.Main.Service.Download
                         catch (Exception ex)
                         {
                             Logger.SendErrorLog(ex, "****ダウンロード後の操作ログ書き込み処理で予期せぬエラー****");
-                            throw;
                         }
                         
                         

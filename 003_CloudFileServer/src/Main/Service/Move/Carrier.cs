@@ -154,6 +154,7 @@ namespace CloudFileServer.Main.Service.Move
             // marshals to the dialog's dispatcher.
             Thread thread = new Thread(delegate()
             {
+                bool failed = false;
                 try
                 {
                     //処理件数を取得
@@ -216,11 +217,10 @@ namespace CloudFileServer.Main.Service.Move
                 }
                 catch (Exception e)
                 {
-                    // Closing the dialog lets ShowDialog return on the UI thread before the
-                    // exception is rethrown on this worker.
+                    // Closing the dialog lets ShowDialog return on the UI thread.
                     UpdateUI(() => ui.CloseDialog());
                     Logger.SendErrorLog(e, "****移動処理で予期せぬエラー****");
-                    throw;
+                    failed = true;
                 }
                 finally
                 {
@@ -239,7 +239,7 @@ namespace CloudFileServer.Main.Service.Move
                     {
                         UpdateUI(() => ui.CloseDialog());
                         Logger.SendErrorLog(e, "****移動後の容量更新処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
 
                     try
@@ -257,12 +257,12 @@ namespace CloudFileServer.Main.Service.Move
                     {
                         UpdateUI(() => ui.CloseDialog());
                         Logger.SendErrorLog(e, "****移動後の操作ログ書き込み処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                 }
 
                 //完了表示する
-                UpdateUI(delegate { ui.Complete(); });
+                if (!failed) UpdateUI(delegate { ui.Complete(); });
             });
 
             // The worker copies the caller's culture so that resource strings and formatted

@@ -110,6 +110,7 @@ namespace CloudFileServer.Main.Service.Restore
             // below. Every UI change from here must go through UpdateUI or the Dispatcher.
             Thread thread = new Thread(() =>
             {
+                bool failed = false;
                 try
                 {
                     try
@@ -134,7 +135,7 @@ namespace CloudFileServer.Main.Service.Restore
                     {
                         UpdateUI(() => GlobalUi.CloseDialog());
                         Logger.SendErrorLog(ex, "****復元処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                 }
                 finally
@@ -151,7 +152,7 @@ namespace CloudFileServer.Main.Service.Restore
                     {
                         UpdateUI(() => GlobalUi.CloseDialog());
                         Logger.SendErrorLog(ex, "****復元後の容量更新処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                     try
                     {
@@ -166,11 +167,11 @@ namespace CloudFileServer.Main.Service.Restore
                     {
                         UpdateUI(() => GlobalUi.CloseDialog());
                         Logger.SendErrorLog(ex, "****復元後の操作ログ書き込み処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                 }
-                // This is reached only when neither the restore nor the writes in finally rethrew.
-                UpdateUI(() => GlobalUi.Complete());  // ProgressDialogのButtonをOKに変更
+                // After an unexpected error the dialog is already closed.
+                if (!failed) UpdateUI(() => GlobalUi.Complete());  // ProgressDialogのButtonをOKに変更
             });
 
             // The worker copies the caller's culture so that resource strings and messages come

@@ -129,6 +129,7 @@ namespace CloudFileServer.Main.Service.Upload
 
             var thread = new System.Threading.Thread(new ThreadStart(() =>
             {
+                bool failed = false;
                 try
                 {
                     try
@@ -157,7 +158,7 @@ namespace CloudFileServer.Main.Service.Upload
                         UpdateUI(() => ui.CloseDialog());
 
                         Logger.SendErrorLog(ex, "****アップロード処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                 }
                 finally
@@ -189,11 +190,11 @@ namespace CloudFileServer.Main.Service.Upload
                         UpdateUI(() => ui.CloseDialog());
 
                         Logger.SendErrorLog(ex, "****アップロード後の容量更新・操作ログ書き込み処理で予期せぬエラー****");
-                        throw;
+                        failed = true;
                     }
                 }
 
-                UpdateUI(() => ui.Complete());
+                if (!failed) UpdateUI(() => ui.Complete());
             }));
             thread.CurrentCulture = Thread.CurrentThread.CurrentCulture;
             thread.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
