@@ -51,7 +51,7 @@ namespace CloudFileServer.AzureStorage.Upload
             client.DefaultRequestOptions.ServerTimeout = TimeSpan.FromSeconds(int.MaxValue);
 
             // ブロブオブジェクトの生成
-            string[] strKeys = targetPath.Split("/".ToCharArray());
+            string[] strKeys = targetPath.Split("/".ToCharArray(), 2);
             string strContainerName = strKeys[0];
             string strUploadFileName = strKeys[1];
             CloudBlockBlob blob = client.GetContainerReference(strContainerName).GetBlockBlobReference(strUploadFileName);
