@@ -1184,6 +1184,8 @@ namespace CloudFileServer.View
                         List<FileDto> files = svc.GetFileList(Global.UserDto, export.Drawer, export.ContainerName,null);
                         svc.CheckForExport(Global.UserDto, export.Drawer, files, null, export.ExportDirectoryPath, null, this, export);
                     });
+                    // コンテナ全体を一度だけチェックする
+                    break;
                 }
             }
             else
