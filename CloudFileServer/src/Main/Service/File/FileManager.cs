@@ -294,7 +294,7 @@ namespace CloudFileServer.Main.Service.File
                     UserId = user.Id,
                     UserName = user.Name,
                     SessionId = user.SessionId,
-                    OperationCode = 28,
+                    OperationCode = (int)CloudFileServer.Data.logOperationOperationCode.CreateFolder,
                     OperationTime = (int)sw.ElapsedMilliseconds,
                     CabinetCode = drawer.CabinetCode,
                     DrawerCode = drawer.DrawerCode,
