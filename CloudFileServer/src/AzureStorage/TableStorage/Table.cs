@@ -108,9 +108,9 @@ namespace CloudFileServer.AzureStorage.TableStorage
                     // トランザクション排他制御
                     if (processType == TableProcessType.AddToTableLock && e is Microsoft.WindowsAzure.Storage.StorageException)
                     {
-                        Microsoft.WindowsAzure.Storage.RequestResult rres = (e as Microsoft.WindowsAzure.Storage.StorageException).RequestInformation;
+                        Microsoft.WindowsAzure.Storage.RequestResult requestResult = (e as Microsoft.WindowsAzure.Storage.StorageException).RequestInformation;
 
-                        if (rres.HttpStatusCode == 409){
+                        if (requestResult.HttpStatusCode == (int)System.Net.HttpStatusCode.Conflict){
                             throw;
                         }
                     }
@@ -154,19 +154,19 @@ namespace CloudFileServer.AzureStorage.TableStorage
                     // 409, 404, 405 は無視
                     if (e is Microsoft.WindowsAzure.Storage.StorageException)
                     {
-                        Microsoft.WindowsAzure.Storage.StorageException se = e as Microsoft.WindowsAzure.Storage.StorageException;
+                        Microsoft.WindowsAzure.Storage.StorageException storageException = e as Microsoft.WindowsAzure.Storage.StorageException;
                         // Addの時は409を無視
                         if (processType == TableProcessType.Add)
                         {
                             // Break exits the retry loop with result still null.
-                            if (se.RequestInformation.HttpStatusCode == 409) { break; }
+                            if (storageException.RequestInformation.HttpStatusCode == (int)System.Net.HttpStatusCode.Conflict) { break; }
                         }
                         else if (processType == TableProcessType.Delete)
                         {
                             // Delete時は404を無視
-                            if (se.RequestInformation.HttpStatusCode == 404) { break; }
+                            if (storageException.RequestInformation.HttpStatusCode == (int)System.Net.HttpStatusCode.NotFound) { break; }
                         }
-                        if (se.RequestInformation.HttpStatusCode == 405) { break; }
+                        if (storageException.RequestInformation.HttpStatusCode == (int)System.Net.HttpStatusCode.MethodNotAllowed) { break; }
                     }
 
                     Logger.SendErrorLog(e, String.Format("****{0}の{1}処理中CloudTable.ExecuteBatch()エラー（リトライ{2}回目）****", TableName, processType.ToString(), cnt));

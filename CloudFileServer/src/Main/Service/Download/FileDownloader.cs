@@ -406,7 +406,7 @@ namespace CloudFileServer.Main.Service.Download
 
                         if (!isCanceled)
                         {
-                            blob.LockType = 0;
+                            blob.LockType = (int)CloudFileServer.Data.LockType.Edit;
                             blob.LockUser = user.Name;
                             blob.LockDate = DateTime.Now;
                             blob.LockUserId = user.Id;
