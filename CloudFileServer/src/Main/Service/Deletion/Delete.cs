@@ -195,22 +195,22 @@ namespace CloudFileServer.Main.Service.Deletion
                             }
 
                             //②-1 BLOBサイズ取得
-                            Blob père = new Blob(sourceFile.ContainerName, sourceFile.FileNameInDustBox);
-                            père.FetchAttributesWithRetry();
-                            long size = père.Size;
+                            Blob dustBoxBlob = new Blob(sourceFile.ContainerName, sourceFile.FileNameInDustBox);
+                            dustBoxBlob.FetchAttributesWithRetry();
+                            long size = dustBoxBlob.Size;
                             int version = 1;
-                            if (père.HasSnapshot)
+                            if (dustBoxBlob.HasSnapshot)
                             {
-                                foreach (var fils in père.Snapshots)
+                                foreach (var snapshot in dustBoxBlob.Snapshots)
                                 {
-                                    fils.FetchAttributesWithRetry();
-                                    size += fils.Size;
+                                    snapshot.FetchAttributesWithRetry();
+                                    size += snapshot.Size;
                                     version++;
                                 }
                             }
 
                             //②-2 BLOB削除
-                            père.Delete();
+                            dustBoxBlob.Delete();
                             this.UpdateUI(() => this.ui.SubValue = 2);
 
                             //③ 容量更新情報登録
@@ -247,8 +247,8 @@ namespace CloudFileServer.Main.Service.Deletion
                     try
                     {
                         //① フォルダ取得
-                        MDirectoryTable parent = new MDirectoryTable(Global.SelectedBackupGenerationStorageAccountName);
-                        List<MDirectoryEntity> list = parent.SearchByPartitionKeyAndParentContainerNameAndFolderName(
+                        MDirectoryTable directoryTable = new MDirectoryTable(Global.SelectedBackupGenerationStorageAccountName);
+                        List<MDirectoryEntity> list = directoryTable.SearchByPartitionKeyAndParentContainerNameAndFolderName(
                             drawer.CompanyCode, drawer.CabinetCode, drawer.DrawerCode, drawer.SubDrawerCode,
                             sourceFile.ContainerName, sourceFile.DirectoryName);
 
@@ -290,7 +290,7 @@ namespace CloudFileServer.Main.Service.Deletion
                             this.UpdateUI(() => this.ui.SubValue = 4);
 
                             // ⑥ テーブル情報削除(MDirectoryEntity)
-                            parent.Delete(deleteFolderList);
+                            directoryTable.Delete(deleteFolderList);
 
                             // ⑦ 容量更新情報登録
                             this.AddSizeUpdate(parentEntity.ContainerName, fileSize, 0, -fileCount);

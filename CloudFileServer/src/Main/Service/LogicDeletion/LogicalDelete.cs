@@ -316,8 +316,8 @@ namespace CloudFileServer.Main.Service.LogicDeletion
                             DeleteTime = this.deleteTime,
                             HasSnapshot = sourceFile.HasSnapshot,
                         };
-                        var mDirTable = new MDustBoxTable(Global.SelectedBackupGenerationStorageAccountName);
-                        mDirTable.Add(mDustBoxEntity);
+                        var dustBoxTable = new MDustBoxTable(Global.SelectedBackupGenerationStorageAccountName);
+                        dustBoxTable.Add(mDustBoxEntity);
 
                         // The record is written before the source is deleted. A failure up to this
                         // point leaves the original in place, though a copy may already exist in
