@@ -203,8 +203,8 @@ namespace CloudFileServer.Controller
 
                 // Ranges are tried in Sequence order and the first one containing the address
                 // decides. A lower Sequence therefore overrides later, overlapping ranges.
-                var eitherSorted = ipAddressEntities.OrderBy(entity => entity.Sequence);
-                ipAddressEntities = eitherSorted.ToList();
+                var sortedEntities = ipAddressEntities.OrderBy(entity => entity.Sequence);
+                ipAddressEntities = sortedEntities.ToList();
 
                 var separatedIpAddress = ipAddress.Split('.');
                 decimal calculateWk1 = decimal.Multiply(long.Parse(separatedIpAddress[0]), 16777216);
@@ -267,8 +267,8 @@ namespace CloudFileServer.Controller
                     return false;
                 }
 
-                var eitherSorted = ipAddressEntities.OrderBy(entity => entity.Sequence);
-                ipAddressEntities = eitherSorted.ToList();
+                var sortedEntities = ipAddressEntities.OrderBy(entity => entity.Sequence);
+                ipAddressEntities = sortedEntities.ToList();
 
                 var separatedIpAddress = ipAddress.Split('.');
                 decimal calculateWk1 = decimal.Multiply(long.Parse(separatedIpAddress[0]), 16777216);
@@ -496,10 +496,10 @@ namespace CloudFileServer.Controller
                     try
                     {
                         System.IO.FileAttributes attr = System.IO.File.GetAttributes(path);
-                        bool fFlg = ((attr & System.IO.FileAttributes.ReadOnly) == System.IO.FileAttributes.ReadOnly);
+                        bool isReadOnly = ((attr & System.IO.FileAttributes.ReadOnly) == System.IO.FileAttributes.ReadOnly);
                         // File.Delete throws on read-only files, so that attribute is cleared
                         // first.
-                        if (fFlg)
+                        if (isReadOnly)
                         {
                             // 読み取り専用属性解除
                             attr &= ~System.IO.FileAttributes.ReadOnly;

@@ -469,8 +469,8 @@ namespace CloudFileServer.View
                                 // 連続して不正が実施されていたらアカウントロック
                                 if (this.continuationFailedByAuthenticationCount == loginUser.AccountLockCount)
                                 {
-                                    bool luckFlg = this.svcClient.LockAccount(Settings.Default.CompanyCode, this.textBoxId.Text);
-                                    if (luckFlg)
+                                    bool isLocked = this.svcClient.LockAccount(Settings.Default.CompanyCode, this.textBoxId.Text);
+                                    if (isLocked)
                                     {
                                         CfsMessageBox.ShowWarning(Properties.Resources.MsgBoxCaption, Properties.Resources.MsgAccountLock, this.textBoxId.Text, loginUser.AccountLockCount);
                                     }

@@ -112,16 +112,16 @@ namespace CloudFileServer.AzureStorage.BlobStorage
                 foreach (CloudBlockBlob snapshot in snapshotBlobs)
                 {
                     // 対象スナップショットと同一ファイルを取り出す。
-                    Blob firstOrDefault = blobs.Where(blob => blob.Name == snapshot.Name).FirstOrDefault();
+                    Blob baseBlob = blobs.Where(blob => blob.Name == snapshot.Name).FirstOrDefault();
 
                     // A snapshot is attached to the current blob with the same name; the list is
                     // created only when the first snapshot for that name arrives.
-                    if (firstOrDefault.Snapshots == null)     // 最初の一個目の場合。
+                    if (baseBlob.Snapshots == null)     // 最初の一個目の場合。
                     {
-                        firstOrDefault.Snapshots = new List<Blob>();
+                        baseBlob.Snapshots = new List<Blob>();
                     }
                     // 同一ファイルの最終形態にスナップショットを登録する。
-                    firstOrDefault.Snapshots.Add(new Blob(snapshot));
+                    baseBlob.Snapshots.Add(new Blob(snapshot));
                 }
 
                 // Blobのリストを、配列にして返す。

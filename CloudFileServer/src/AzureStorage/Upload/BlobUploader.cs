@@ -210,9 +210,9 @@ namespace CloudFileServer.AzureStorage.Upload
                             // リトライ時は通信量を抑えるため低サイズで分割
                             byte[] retryBlockData = new byte[BLOCK_SIZE_WHEN_RETRY];
                             int retryReadLen;
-                            using (Stream mValueRetry = new MemoryStream(blocks[counter], 0, readLens[counter]))
+                            using (Stream blockStream = new MemoryStream(blocks[counter], 0, readLens[counter]))
                             {
-                                while ((retryReadLen = mValueRetry.Read(retryBlockData, 0, BLOCK_SIZE_WHEN_RETRY)) > 0)
+                                while ((retryReadLen = blockStream.Read(retryBlockData, 0, BLOCK_SIZE_WHEN_RETRY)) > 0)
                                 {
                                     // キャンセルチェック
                                     if (isCanceled)

@@ -37,7 +37,7 @@ namespace CloudFileServer.Lib.Logger
         #endregion
         
         // The inner-exception chain is followed for at most 10 levels.
-        Int32 delcnt = 0;
+        Int32 innerDepth = 0;
         // 子ログ
         while (true)
         {
@@ -61,9 +61,9 @@ namespace CloudFileServer.Lib.Logger
           else
             break;
 
-          delcnt++;
+          innerDepth++;
           // ループ回避
-          if (delcnt >= 10)
+          if (innerDepth >= 10)
             break;
         }
 
@@ -160,7 +160,7 @@ namespace CloudFileServer.Lib.Logger
         errorLog.AppendLine(e.StackTrace);
         #endregion
 
-        int delcnt = 0;
+        int innerDepth = 0;
         // 子ログ
         while (true)
         {
@@ -177,9 +177,9 @@ namespace CloudFileServer.Lib.Logger
           else
             break;
 
-          delcnt++;
+          innerDepth++;
           // ループ回避
-          if (delcnt >= 10)
+          if (innerDepth >= 10)
             break;
         }
 

@@ -15,8 +15,8 @@ namespace NorvaBex.Lib.MessageBox
 
         // ボタン名、シングルトン
         static CfsMessageBox instance = null;
-        static ConfirmDialogYesNo digyesno = null;
-        static ConfirmDialogOK dig = null;
+        static ConfirmDialogYesNo yesNoDialog = null;
+        static ConfirmDialogOK okDialog = null;
         static string buttonYes;
         static string buttonNo;
         static string buttonOk;
@@ -37,8 +37,8 @@ namespace NorvaBex.Lib.MessageBox
         {
             // The dialogs are created here, so their Dispatcher is the calling thread's, and all
             // later Show calls are marshalled to that thread.
-            digyesno = new ConfirmDialogYesNo();
-            dig = new ConfirmDialogOK();
+            yesNoDialog = new ConfirmDialogYesNo();
+            okDialog = new ConfirmDialogOK();
             SetButtonLabel(pButtonYes, pButtonNo, pButtonOk);
         }
 
@@ -59,51 +59,51 @@ namespace NorvaBex.Lib.MessageBox
             MessageBoxResult result = MessageBoxResult.None;
 
             // スレッドがダイアログを作成したスレッドと同じスレッドかどうか確認
-            if (digyesno.Dispatcher.CheckAccess())
+            if (yesNoDialog.Dispatcher.CheckAccess())
             {
                 // このスレッドで作成されたオブジェクトなので、直接更新可能
                 if (param == null || param.Length == 0)
                 {
                     // With no params the message is shown as is, so braces in it are not treated
                     // as format items.
-                    digyesno.Message = msg;
+                    yesNoDialog.Message = msg;
                 }
                 else
                 {
-                    digyesno.Message = string.Format(msg, param);
+                    yesNoDialog.Message = string.Format(msg, param);
                 }
-                digyesno.Title = title;
-                digyesno.Icon = SystemIcons.Question;
-                digyesno.buttonYes.Content = buttonYes;
-                digyesno.buttonNo.Content = buttonNo;
+                yesNoDialog.Title = title;
+                yesNoDialog.Icon = SystemIcons.Question;
+                yesNoDialog.buttonYes.Content = buttonYes;
+                yesNoDialog.buttonNo.Content = buttonNo;
                 // ShowDialog blocks this thread until the user closes the dialog.
-                result = digyesno.ShowDialog();
+                result = yesNoDialog.ShowDialog();
 
                 // YesNo Msgbox は各クラスで静的保持しているのでインスタンス再作成
-                digyesno = new ConfirmDialogYesNo();
+                yesNoDialog = new ConfirmDialogYesNo();
             }
             else
             {
                 // 作成したスレッドとは、別のスレッドのイベントから呼ばれている（＝異なるスレッドの場合）
-                digyesno.Dispatcher.Invoke(
+                yesNoDialog.Dispatcher.Invoke(
                     (Action)(() =>
                     {
                         if (param == null || param.Length == 0)
                         {
-                            digyesno.Message = msg;
+                            yesNoDialog.Message = msg;
                         }
                         else
                         {
-                            digyesno.Message = string.Format(msg, param);
+                            yesNoDialog.Message = string.Format(msg, param);
                         }
-                        digyesno.Title = title;
-                        digyesno.Icon = SystemIcons.Question;
-                        digyesno.buttonYes.Content = buttonYes;
-                        digyesno.buttonNo.Content = buttonNo;
-                        result = digyesno.ShowDialog();
+                        yesNoDialog.Title = title;
+                        yesNoDialog.Icon = SystemIcons.Question;
+                        yesNoDialog.buttonYes.Content = buttonYes;
+                        yesNoDialog.buttonNo.Content = buttonNo;
+                        result = yesNoDialog.ShowDialog();
 
                         // YesNo Msgbox は各クラスで静的保持しているのでインスタンス再作成
-                        digyesno = new ConfirmDialogYesNo();
+                        yesNoDialog = new ConfirmDialogYesNo();
                     }
                     )
                 );
@@ -123,52 +123,52 @@ namespace NorvaBex.Lib.MessageBox
         public static void ShowInformation(string title, string msg, params object[] param)
         {
             // スレッドがダイアログを作成したスレッドと同じスレッドかどうか確認
-            if (dig.Dispatcher.CheckAccess())
+            if (okDialog.Dispatcher.CheckAccess())
             {
                 // このスレッドで作成されたオブジェクトなので、直接更新可能
                 if (param == null || param.Length == 0)
                 {
                     // Same unformatted path as ShowQuestion, so a plain message with braces is
                     // safe.
-                    dig.Message = msg;
+                    okDialog.Message = msg;
                 }
                 else
                 {
-                    dig.Message = string.Format(msg, param);
+                    okDialog.Message = string.Format(msg, param);
                 }
-                dig.Title = title;
-                dig.Icon = SystemIcons.Information;
-                dig.buttonOk.Content = buttonOk;
+                okDialog.Title = title;
+                okDialog.Icon = SystemIcons.Information;
+                okDialog.buttonOk.Content = buttonOk;
                 // The sound plays before ShowDialog because ShowDialog blocks until the dialog
                 // closes.
                 SystemSounds.Asterisk.Play();
-                dig.ShowDialog();
+                okDialog.ShowDialog();
 
                 // OK Msgbox は各クラスで静的保持しているのでインスタンス再作成
-                dig = new ConfirmDialogOK();
+                okDialog = new ConfirmDialogOK();
             }
             else
             {
                 // 作成したスレッドとは、別のスレッドのイベントから呼ばれている（異なるスレッドの場合）
-                dig.Dispatcher.Invoke(
+                okDialog.Dispatcher.Invoke(
                     (Action)(() =>
                     {
                         if (param == null || param.Length == 0)
                         {
-                            dig.Message = msg;
+                            okDialog.Message = msg;
                         }
                         else
                         {
-                            dig.Message = string.Format(msg, param);
+                            okDialog.Message = string.Format(msg, param);
                         }
-                        dig.Title = title;
-                        dig.Icon = SystemIcons.Information;
-                        dig.buttonOk.Content = buttonOk;
+                        okDialog.Title = title;
+                        okDialog.Icon = SystemIcons.Information;
+                        okDialog.buttonOk.Content = buttonOk;
                         SystemSounds.Asterisk.Play();
-                        dig.ShowDialog();
+                        okDialog.ShowDialog();
 
                         // OK Msgbox は各クラスで静的保持しているのでインスタンス再作成
-                        dig = new ConfirmDialogOK();
+                        okDialog = new ConfirmDialogOK();
                     }
                     )
                 );
@@ -180,49 +180,49 @@ namespace NorvaBex.Lib.MessageBox
         public static void ShowWarning(string title, string msg, params object[] param)
         {
             // スレッドがダイアログを作成したスレッドと同じスレッドかどうか確認
-            if (dig.Dispatcher.CheckAccess())
+            if (okDialog.Dispatcher.CheckAccess())
             {
                 // このスレッドで作成されたオブジェクトなので、直接更新可能
                 if (param == null || param.Length == 0)
                 {
-                    dig.Message = msg;
+                    okDialog.Message = msg;
                 }
                 else
                 {
-                    dig.Message = string.Format(msg, param);
+                    okDialog.Message = string.Format(msg, param);
                 }
-                dig.Title = title;
-                dig.Icon = SystemIcons.Warning;
-                dig.buttonOk.Content = buttonOk;
+                okDialog.Title = title;
+                okDialog.Icon = SystemIcons.Warning;
+                okDialog.buttonOk.Content = buttonOk;
                 // Exclamation sound matches the warning icon; ShowError uses Hand.
                 SystemSounds.Exclamation.Play();
-                dig.ShowDialog();
+                okDialog.ShowDialog();
 
                 // OK Msgbox は各クラスで静的保持しているのでインスタンス再作成
-                dig = new ConfirmDialogOK();
+                okDialog = new ConfirmDialogOK();
             }
             else
             {
                 // 作成したスレッドとは、別のスレッドのイベントから呼ばれている（＝異なるスレッドの場合）
-                dig.Dispatcher.Invoke(
+                okDialog.Dispatcher.Invoke(
                     (Action)(() =>
                     {
                         if (param == null || param.Length == 0)
                         {
-                            dig.Message = msg;
+                            okDialog.Message = msg;
                         }
                         else
                         {
-                            dig.Message = string.Format(msg, param);
+                            okDialog.Message = string.Format(msg, param);
                         }
-                        dig.Title = title;
-                        dig.Icon = SystemIcons.Warning;
-                        dig.buttonOk.Content = buttonOk;
+                        okDialog.Title = title;
+                        okDialog.Icon = SystemIcons.Warning;
+                        okDialog.buttonOk.Content = buttonOk;
                         SystemSounds.Exclamation.Play();
-                        dig.ShowDialog();
+                        okDialog.ShowDialog();
 
                         // OK Msgbox は各クラスで静的保持しているのでインスタンス再作成
-                        dig = new ConfirmDialogOK();
+                        okDialog = new ConfirmDialogOK();
                     }
                     )
                 );
@@ -234,49 +234,49 @@ namespace NorvaBex.Lib.MessageBox
         public static void ShowError(string title, string msg, params object[] param)
         {
             // スレッドがダイアログを作成したスレッドと同じスレッドかどうか確認
-            if (dig.Dispatcher.CheckAccess())
+            if (okDialog.Dispatcher.CheckAccess())
             {
                 // このスレッドで作成されたオブジェクトなので、直接更新可能
                 if (param == null || param.Length == 0)
                 {
-                    dig.Message = msg;
+                    okDialog.Message = msg;
                 }
                 else
                 {
-                    dig.Message = string.Format(msg, param);
+                    okDialog.Message = string.Format(msg, param);
                 }
-                dig.Title = title;
-                dig.Icon = SystemIcons.Error;
-                dig.buttonOk.Content = buttonOk;
+                okDialog.Title = title;
+                okDialog.Icon = SystemIcons.Error;
+                okDialog.buttonOk.Content = buttonOk;
                 // Hand is the system sound for errors, matching the error icon.
                 SystemSounds.Hand.Play();
-                dig.ShowDialog();
+                okDialog.ShowDialog();
 
                 // OK Msgbox は各クラスで静的保持しているのでインスタンス再作成
-                dig = new ConfirmDialogOK();
+                okDialog = new ConfirmDialogOK();
             }
             else
             {
                 // 作成したスレッドとは、別のスレッドのイベントから呼ばれている（＝異なるスレッドの場合）
-                dig.Dispatcher.Invoke(
+                okDialog.Dispatcher.Invoke(
                     (Action)(() =>
                     {
                         if (param == null || param.Length == 0)
                         {
-                            dig.Message = msg;
+                            okDialog.Message = msg;
                         }
                         else
                         {
-                            dig.Message = string.Format(msg, param);
+                            okDialog.Message = string.Format(msg, param);
                         }
-                        dig.Title = title;
-                        dig.Icon = SystemIcons.Error;
-                        dig.buttonOk.Content = buttonOk;
+                        okDialog.Title = title;
+                        okDialog.Icon = SystemIcons.Error;
+                        okDialog.buttonOk.Content = buttonOk;
                         SystemSounds.Hand.Play();
-                        dig.ShowDialog();
+                        okDialog.ShowDialog();
 
                         // OK Msgbox は各クラスで静的保持しているのでインスタンス再作成
-                        dig = new ConfirmDialogOK();
+                        okDialog = new ConfirmDialogOK();
                     }
                     )
                 );

@@ -366,7 +366,7 @@ namespace CloudFileServer.Main.Service.Download {
         }
 
         public System.Threading.Thread DownloadForExport() {
-            System.Threading.Thread dowanloadThread = new System.Threading.Thread(new System.Threading.ThreadStart(() => {
+            System.Threading.Thread exportThread = new System.Threading.Thread(new System.Threading.ThreadStart(() => {
                 // The handler turns a status change to Pause or CheckPause into a cancel of the
                 // running workers.
                 _export.PropertyChanged += new PropertyChangedEventHandler(_export_PropertyChanged);
@@ -442,11 +442,11 @@ namespace CloudFileServer.Main.Service.Download {
             }));
             // The worker thread copies the caller's culture so that messages and formatting match
             // the UI.
-            dowanloadThread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            dowanloadThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
-            dowanloadThread.Start();
+            exportThread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            exportThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            exportThread.Start();
 
-            return dowanloadThread;
+            return exportThread;
         }
 
         private void Zip_ZipError(object sender, ZipErrorEventArgs e) {
@@ -458,7 +458,7 @@ namespace CloudFileServer.Main.Service.Download {
         }
 
         public System.Threading.Thread CheckForExport() {
-            System.Threading.Thread dowanloadThread = new System.Threading.Thread(new System.Threading.ThreadStart(() => {
+            System.Threading.Thread checkThread = new System.Threading.Thread(new System.Threading.ThreadStart(() => {
                 _export.PropertyChanged += new PropertyChangedEventHandler(_export_PropertyChanged);
 
                 var directories = GetDirectoryData();
@@ -491,10 +491,10 @@ namespace CloudFileServer.Main.Service.Download {
                 }
 
             }));
-            dowanloadThread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            dowanloadThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
-            dowanloadThread.Start();
-            return dowanloadThread;
+            checkThread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            checkThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            checkThread.Start();
+            return checkThread;
 
         }
 
@@ -639,8 +639,8 @@ namespace CloudFileServer.Main.Service.Download {
                                                 // The stream is rewound so that the zip entry reads
                                                 // the data from its first byte.
                                                 decryptStream.Seek(0, System.IO.SeekOrigin.Begin);
-                                                var zipEntry = ExistsZipEntry(zip, decryptPath);
-                                                if (zipEntry == false) {
+                                                var entryExists = ExistsZipEntry(zip, decryptPath);
+                                                if (entryExists == false) {
                                                     this.AddZipEntry(zip, decryptPath, zipPath, decryptStream);
                                                 } else {
                                                     // An existing entry is replaced under the same lock

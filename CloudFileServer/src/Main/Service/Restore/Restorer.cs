@@ -207,15 +207,15 @@ namespace CloudFileServer.Main.Service.Restore
                 string targetContainer = GlobalDrawer.ContainerName;
 
                 // フォルダ名の区切り文字
-                string areaBreaks = "/";
+                string targetDirPath = "/";
 
                 // リストアするディレクトリを作成し、Containerを取得。
                 foreach (string dirName in originalDirPath)
                 {
                     targetContainer = GlobalFileManager.CreateFolder(GlobalUser, GlobalDrawer, targetContainer, dirName);
-                    areaBreaks = areaBreaks + dirName + "/";
+                    targetDirPath = targetDirPath + dirName + "/";
 
-                    if (!GlobalTargetContainerDirPathMap.ContainsKey(targetContainer)) GlobalTargetContainerDirPathMap.Add(targetContainer, areaBreaks);
+                    if (!GlobalTargetContainerDirPathMap.ContainsKey(targetContainer)) GlobalTargetContainerDirPathMap.Add(targetContainer, targetDirPath);
                 }
 
                 if (IsFile(sourceFile))
