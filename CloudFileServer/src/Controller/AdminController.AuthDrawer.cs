@@ -357,7 +357,7 @@ namespace CloudFileServer.Controller
                             if (!groupCodeHistory.Contains(authDrawerEntity.GroupCode.ToLower()))
                             {
                                 var entity = new GroupPermissionData(authDrawerEntity.GroupCode, mCabinetGroupEntity.GroupName,
-                                            authDrawerEntity.Read, authDrawerEntity.Write, "");
+                                            authDrawerEntity.Read, authDrawerEntity.Write, AuthDrawerEntity.GROUP_TYPE_CFS);
                                 groupPermissionList.Add(entity);
                                 groupCodeHistory.Add(authDrawerEntity.GroupCode.ToLower());
                             }
@@ -379,7 +379,7 @@ namespace CloudFileServer.Controller
                             if (!groupCodeHistory.Contains(authDrawerEntity.GroupCode.ToLower()))
                             {
                                 var entity = new GroupPermissionData(authDrawerEntity.GroupCode, mAdGroupEntity.GroupName,
-                                            authDrawerEntity.Read, authDrawerEntity.Write, "1");
+                                            authDrawerEntity.Read, authDrawerEntity.Write, AuthDrawerEntity.GROUP_TYPE_AD);
                                 groupPermissionList.Add(entity);
                                 groupCodeHistory.Add(authDrawerEntity.GroupCode.ToLower());
                             }
@@ -483,7 +483,7 @@ namespace CloudFileServer.Controller
                     foreach (var groupPermissionData in groupPermissions)
                     {
                         // AD認証グループが選択されている場合
-                        if (groupPermissionData.GroupType == "1")
+                        if (groupPermissionData.GroupType == AuthDrawerEntity.GROUP_TYPE_AD)
                         {
                             // 指定会社のAD認証グループに属するユーザーを取得する
                             var mAdGroupUserEntitys = mAdGroupUserTable.SearchByGroupCode(companyCode, groupPermissionData.GroupCode);
@@ -606,7 +606,7 @@ namespace CloudFileServer.Controller
                     foreach (var groupPermissionData in groupPermissions)
                     {
                         // AD認証グループが選択されている場合
-                        if (groupPermissionData.GroupType == "1")
+                        if (groupPermissionData.GroupType == AuthDrawerEntity.GROUP_TYPE_AD)
                         {
                             var mAdGroupUserEntitys = mAdGroupUserTable.SearchByGroupCode(companyCode, groupPermissionData.GroupCode);
                             foreach (var mAdGroupUserEntity in mAdGroupUserEntitys)

@@ -28,7 +28,7 @@ namespace CloudFileServer.Data
                 string groupTypeName = string.Empty;
                 // Only "1" maps to the AD name. Any other value, including null, maps to the CFS
                 // name.
-                if (this.GroupType == "1")
+                if (this.GroupType == AuthDrawerEntity.GROUP_TYPE_AD)
                 {
                     groupTypeName = AuthDrawerEntity.GROUP_TYPE_NAME_AD;
                 }

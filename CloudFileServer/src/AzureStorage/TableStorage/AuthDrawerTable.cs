@@ -47,7 +47,7 @@ namespace CloudFileServer.AzureStorage.TableStorage
             foreach (var entity in entities)
             {
                 // Equals on the literal tolerates a null GroupType, and such rows are kept.
-                if (!"1".Equals(entity.GroupType, StringComparison.CurrentCultureIgnoreCase))
+                if (!AuthDrawerEntity.GROUP_TYPE_AD.Equals(entity.GroupType, StringComparison.CurrentCultureIgnoreCase))
                 {
                     retList.Add(entity);
                 }

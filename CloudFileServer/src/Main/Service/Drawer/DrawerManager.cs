@@ -91,7 +91,7 @@ namespace CloudFileServer.Main.Service.Drawer
                 DrawerCode = drawerCode,
                 SubDrawerCode = subDrawerCode,
                 ContainerName = containerName,
-                ParentContainerName = "$root",
+                ParentContainerName = MDirectoryTable.ROOT_PARENT_CONTAINER,
                 TopContainerName = containerName,
                 FolderName = name,
                 GarbageFlag = false,
@@ -602,7 +602,7 @@ namespace CloudFileServer.Main.Service.Drawer
                 {
                     // The dustbox container has the drawer's container name with "dustbox" in
                     // front. It may never have been created, so a missing one is ignored.
-                    var trashboxContainer = new CloudFileServer.AzureStorage.BlobStorage.BlobContainer("dustbox" + drawer.ContainerName);
+                    var trashboxContainer = new CloudFileServer.AzureStorage.BlobStorage.BlobContainer(MDustBoxTable.CONTAINER_PREFIX + drawer.ContainerName);
                     trashboxContainer.Delete();
                 }
                 catch (NotFoundException)

@@ -136,7 +136,7 @@ namespace CloudFileServer.Main.Service.File
             // prepending "name/" at every step, so a chain a -> b -> c yields "c/b/a/". The walk
             // stops at "$root", at a null parent, or when no record is found, and in that last
             // case the unmatched name is still part of the path.
-            while (tgtContainer != null && tgtContainer != "$root")
+            while (tgtContainer != null && tgtContainer != MDirectoryTable.ROOT_PARENT_CONTAINER)
             {
                 sb.Insert(0, "/");
                 sb.Insert(0, tgtContainer);
@@ -212,7 +212,7 @@ namespace CloudFileServer.Main.Service.File
                     // Only the first matching record is checked: a parent container whose name
                     // starts with "dustbox" means the folder is in the dust box, and it is hidden
                     // unless isIncludeDustBox is true.
-                    if (directories[0].ParentContainerName.StartsWith("dustbox"))
+                    if (directories[0].ParentContainerName.StartsWith(MDustBoxTable.CONTAINER_PREFIX))
                     {
                         return null;
                     }

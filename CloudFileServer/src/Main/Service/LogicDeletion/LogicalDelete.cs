@@ -219,7 +219,7 @@ namespace CloudFileServer.Main.Service.LogicDeletion
         {
             // Each drawer container has its own recycle container, named by prefixing "dustbox";
             // for example, "abc" becomes "dustboxabc".
-            this.dustBoxContainerName = "dustbox" + drawer.ContainerName;
+            this.dustBoxContainerName = MDustBoxTable.CONTAINER_PREFIX + drawer.ContainerName;
             var dustBoxContainer = new BlobContainer(this.dustBoxContainerName);
             dustBoxContainer.CreateIfNotExist();
         }
