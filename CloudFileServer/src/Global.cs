@@ -186,12 +186,12 @@ namespace CloudFileServer {
                     // In normal mode the account name is null. In backup mode it is the decrypted
                     // account of the selected generation.
                     var mUserSettingsTable = new MUserSettingsTable(SelectedBackupGenerationStorageAccountName);
-                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.Id, "UploadBlockSize");
+                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.Id, MUserSettingsTable.ROW_KEY_UPLOAD_BLOCK_SIZE);
                     if (entity == null) {
                         // Lookup order is the user's own row first, then the company default with
                         // the "Def_" prefix. If neither exists, entity is null and reading Value
                         // throws. int.Parse throws on non-numeric text.
-                        entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, "Def_UploadBlockSize");
+                        entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, MUserSettingsTable.ROW_KEY_DEF_UPLOAD_BLOCK_SIZE);
                     }
                     uploadBlockSize = int.Parse(entity.Value);
                     return uploadBlockSize;
@@ -209,9 +209,9 @@ namespace CloudFileServer {
             get {
                 if (downloadBlockSize < 0) {
                     var mUserSettingsTable = new MUserSettingsTable(SelectedBackupGenerationStorageAccountName);
-                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.Id, "DownloadBlockSize");
+                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.Id, MUserSettingsTable.ROW_KEY_DOWNLOAD_BLOCK_SIZE);
                     if (entity == null) {
-                        entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, "Def_DownloadBlockSize");
+                        entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, MUserSettingsTable.ROW_KEY_DEF_DOWNLOAD_BLOCK_SIZE);
                     }
                     downloadBlockSize = int.Parse(entity.Value);
                     return downloadBlockSize;
@@ -229,9 +229,9 @@ namespace CloudFileServer {
             get {
                 if (uploadParallelNumber < 0) {
                     var mUserSettingsTable = new MUserSettingsTable(SelectedBackupGenerationStorageAccountName);
-                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.Id, "UploadParallelNumber");
+                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.Id, MUserSettingsTable.ROW_KEY_UPLOAD_PARALLEL_NUMBER);
                     if (entity == null) {
-                        entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, "Def_UploadParallelNumber");
+                        entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, MUserSettingsTable.ROW_KEY_DEF_UPLOAD_PARALLEL_NUMBER);
                     }
                     uploadParallelNumber = int.Parse(entity.Value);
                     return uploadParallelNumber;
@@ -251,7 +251,7 @@ namespace CloudFileServer {
                     var mUserSettingsTable = new MUserSettingsTable(SelectedBackupGenerationStorageAccountName);
                     // The retry sizes have no per-user row; only the company default is read. A
                     // missing row throws.
-                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, "Def_UploadRetryBlockSize");
+                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, MUserSettingsTable.ROW_KEY_DEF_UPLOAD_RETRY_BLOCK_SIZE);
                     uploadRetryBlockSize = int.Parse(entity.Value);
                     return uploadRetryBlockSize;
                 } else {
@@ -268,7 +268,7 @@ namespace CloudFileServer {
             get {
                 if (downloadRetryBlockSize < 0) {
                     var mUserSettingsTable = new MUserSettingsTable(SelectedBackupGenerationStorageAccountName);
-                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, "Def_DownloadRetryBlockSize");
+                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, MUserSettingsTable.ROW_KEY_DEF_DOWNLOAD_RETRY_BLOCK_SIZE);
                     downloadRetryBlockSize = int.Parse(entity.Value);
                     return downloadRetryBlockSize;
                 } else {
@@ -285,9 +285,9 @@ namespace CloudFileServer {
             get {
                 if (isDirectEditWhenFileDoubleClicked == null) {
                     var mUserSettingsTable = new MUserSettingsTable(SelectedBackupGenerationStorageAccountName);
-                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.Id, "IsDirectEditWhenFileDoubleClicked");
+                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.Id, MUserSettingsTable.ROW_KEY_IS_DIRECT_EDIT_WHEN_FILE_DOUBLE_CLICKED);
                     if (entity == null) {
-                        entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, "Def_IsDirectEditWhenFileDoubleClicked");
+                        entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, MUserSettingsTable.ROW_KEY_DEF_IS_DIRECT_EDIT_WHEN_FILE_DOUBLE_CLICKED);
                     }
                     // Only the exact text "0" means false. Any other value, including empty, means
                     // true.
@@ -307,9 +307,9 @@ namespace CloudFileServer {
             get {
                 if (isVisibleFolderTree == null) {
                     var mUserSettingsTable = new MUserSettingsTable(SelectedBackupGenerationStorageAccountName);
-                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.Id, "IsVisibleFolderTree");
+                    var entity = mUserSettingsTable.SearchByPartitionKey(UserDto.Id, MUserSettingsTable.ROW_KEY_IS_VISIBLE_FOLDER_TREE);
                     if (entity == null) {
-                        entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, "Def_IsVisibleFolderTree");
+                        entity = mUserSettingsTable.SearchByPartitionKey(UserDto.CompanyCode, MUserSettingsTable.ROW_KEY_DEF_IS_VISIBLE_FOLDER_TREE);
                     }
                     // Unlike the other settings, a missing default row is allowed here and falls
                     // back to false.

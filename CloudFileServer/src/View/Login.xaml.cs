@@ -628,7 +628,7 @@ namespace CloudFileServer.View
                 if (!Global.IsOutputLocalLog)
                 {
                     MUserSettingsTable mUserSettingsTable = new MUserSettingsTable(Global.SelectedBackupGenerationStorageAccountName);
-                    MUserSettingsEntity entity = mUserSettingsTable.SearchByPartitionKey(Global.UserDto.CompanyCode, "Def_IsOutputLocalLog");
+                    MUserSettingsEntity entity = mUserSettingsTable.SearchByPartitionKey(Global.UserDto.CompanyCode, MUserSettingsTable.ROW_KEY_DEF_IS_OUTPUT_LOCAL_LOG);
 
 
                     // ログレベル設定がなければfalseを返す
