@@ -1,4 +1,5 @@
 using CfsUserEntity;
+using CloudFileServer.Data;
 using CloudFileServer.Properties;
 using System;
 using System.Collections.Generic;
@@ -99,9 +100,9 @@ namespace CloudFileServer.Controller
                 // seconded, others) count down like a four-bit number from 1111 to 0000, with
                 // contract as the high bit. This makes it easy to check that no pattern is missing
                 // or repeated.
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             } //その他以外
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
@@ -110,41 +111,41 @@ namespace CloudFileServer.Controller
                 // A value list always holds the numbers of the ticked categories in ascending
                 // order. Here 6 is missing because seconded is unticked. Any branch can be checked
                 // the same way: start from 1 to 7 and remove the numbers of the unticked boxes.
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             } //出向者以外
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
@@ -152,61 +153,61 @@ namespace CloudFileServer.Controller
             {
                 // With only the first four categories ticked, entities flagged 5, 6 or 7 are
                 // removed, and so is any entity whose value lies outside 1 to 7, such as 0.
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 4);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker);
                 entities = result.ToList();
             } //パトと出向とその他の除外
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
@@ -215,8 +216,8 @@ namespace CloudFileServer.Controller
                 // Each entity has one StaffFlag, so this result is the union of three
                 // single-category results. Its count equals the counts for 1, 2 and 3 added
                 // together.
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee);
                 entities = result.ToList();
             }
             //準社員以外
@@ -225,111 +226,111 @@ namespace CloudFileServer.Controller
             {
                 // Director and regular ticked, non-regular unticked, so 3 never appears in these
                 // sixteen lists. For example, adding only contract and others gives 1, 2, 4, 7.
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 4);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
@@ -337,7 +338,7 @@ namespace CloudFileServer.Controller
             {
                 // Director and regular only. Worked example: from StaffFlag values 1, 2, 2, 5, 7,
                 // 0, three entities remain.
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 2);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
@@ -345,111 +346,111 @@ namespace CloudFileServer.Controller
             {
                 // Director ticked and regular unticked, so 2 never appears in the next sixteen
                 // lists. For example, director, non-regular and seconded alone give 1, 3, 6.
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             } //正社以外
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
@@ -457,7 +458,7 @@ namespace CloudFileServer.Controller
             {
                 // The number of values in any list always equals the number of ticked boxes, from
                 // 1 to 6. Here two are ticked, so two values remain.
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 3);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
@@ -465,78 +466,78 @@ namespace CloudFileServer.Controller
             {
                 // Director is the only one of the first three categories ticked. Every list here
                 // starts with 1 and takes its other values only from 4 to 7.
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             } //正社準社員以外
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 4);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
@@ -544,27 +545,27 @@ namespace CloudFileServer.Controller
             {
                 // Worked example for director and part-time: from StaffFlag values 1, 3, 5, 5, 6,
                 // three entities remain (one director and two part-time).
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 1 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
@@ -572,7 +573,7 @@ namespace CloudFileServer.Controller
             {
                 // Director alone keeps only StaffFlag 1. The category step reads nothing but
                 // StaffFlag, so the text fields play no part in deciding who counts as a director.
-                var result = entities.Where(entity => entity.StaffFlag == 1);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Director);
                 entities = result.ToList();
             }
             //取締役以外
@@ -582,118 +583,118 @@ namespace CloudFileServer.Controller
                 // From here on director is unticked, so value 1 never appears in a list. Directors
                 // are dropped by every remaining partial selection and come back only through the
                 // all-ticked and none-ticked cases.
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 ||
-                                                      entity.StaffFlag == 3);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
@@ -701,103 +702,103 @@ namespace CloudFileServer.Controller
             {
                 // Regular is ticked without director or non-regular, so these lists start with 2
                 // and skip 1 and 3.
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 4);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 2 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
@@ -805,7 +806,7 @@ namespace CloudFileServer.Controller
             {
                 // Regular alone keeps only StaffFlag 2. Entities flagged 1 are not included, even
                 // though directors may also be regular staff in other terms.
-                var result = entities.Where(entity => entity.StaffFlag == 2);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
@@ -813,115 +814,115 @@ namespace CloudFileServer.Controller
             {
                 // Non-regular is the lowest ticked category in these sixteen branches, so every
                 // list starts with 3.
-                var result = entities.Where(entity => entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 || entity.StaffFlag == 4 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.ContractWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 4);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.ContractWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 3);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
@@ -929,22 +930,22 @@ namespace CloudFileServer.Controller
             {
                 // Only categories 4 to 7 can be ticked here. Fifteen branches are enough because
                 // the all-unticked pattern falls through to the final else.
-                var result = entities.Where(entity => entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                     entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                     entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 4 || entity.StaffFlag == 5 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && isPartTimeWorker &&
@@ -952,57 +953,57 @@ namespace CloudFileServer.Controller
             {
                 // Contract and part-time keep 4 and 5. Entities that passed the text filters are
                 // judged here on StaffFlag alone.
-                var result = entities.Where(entity => entity.StaffFlag == 4 || entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 4 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 4 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 4 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.ContractWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && isContractWorker && !isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 4);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.ContractWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 5 || entity.StaffFlag == 6 ||
-                                                      entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside ||
+                                                      entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 5 || entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 5 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && isPartTimeWorker &&
                      !isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 5);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
@@ -1010,13 +1011,13 @@ namespace CloudFileServer.Controller
             {
                 // Seconded and others together keep the two highest values, 6 and 7. Any value
                 // above 7 is still dropped.
-                var result = entities.Where(entity => entity.StaffFlag == 6 || entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Outside || entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
                      isOutside && !isOthers)
             {
-                var result = entities.Where(entity => entity.StaffFlag == 6);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Outside);
                 entities = result.ToList();
             }
             else if (!isDirector && !isRegularEmployee && !isNonRegularEmployee && !isContractWorker && !isPartTimeWorker &&
@@ -1024,7 +1025,7 @@ namespace CloudFileServer.Controller
             {
                 // Ticking others alone keeps only StaffFlag 7. An entity with a value beyond 7
                 // does not count as others and is dropped here.
-                var result = entities.Where(entity => entity.StaffFlag == 7);
+                var result = entities.Where(entity => entity.StaffFlag == (int)mUserStaffFlag.Others);
                 entities = result.ToList();
             }
             else
@@ -1035,10 +1036,10 @@ namespace CloudFileServer.Controller
                 // true. Its negation therefore keeps every entity, including any whose StaffFlag
                 // lies outside 1 to 7. The outcome is the same as the all-ticked branch, except
                 // that a new list is built here.
-                var result = entities.Where(entity => !(entity.StaffFlag == 1 && entity.StaffFlag == 2 &&
-                                                        entity.StaffFlag == 3 && entity.StaffFlag == 4 &&
-                                                        entity.StaffFlag == 5 && entity.StaffFlag == 6 &&
-                                                        entity.StaffFlag == 7));
+                var result = entities.Where(entity => !(entity.StaffFlag == (int)mUserStaffFlag.Director && entity.StaffFlag == (int)mUserStaffFlag.RegularEmployee &&
+                                                        entity.StaffFlag == (int)mUserStaffFlag.NonRegularEmployee && entity.StaffFlag == (int)mUserStaffFlag.ContractWorker &&
+                                                        entity.StaffFlag == (int)mUserStaffFlag.PartTimeWorker && entity.StaffFlag == (int)mUserStaffFlag.Outside &&
+                                                        entity.StaffFlag == (int)mUserStaffFlag.Others));
                 entities = result.ToList();
             }
 
