@@ -140,7 +140,7 @@ namespace CloudFileServer.View
 
                 // Proxy credentials are applied only for credential types 0 and 3, and only when
                 // both a user name and a password are stored.
-                if ((Settings.Default.ProxyCredentialType == 0 || Settings.Default.ProxyCredentialType == 3)
+                if ((Settings.Default.ProxyCredentialType == 0 || Settings.Default.ProxyCredentialType == (int)ProxyAuthentication.CredentialType.UsernamePassword)
                             && !string.IsNullOrEmpty(Settings.Default.UserNameForProxy) && !string.IsNullOrEmpty(Settings.Default.PasswordForProxy))
                 {
                     ProxyAuthentication.SetProxyCredentials(Settings.Default.UserNameForProxy, StringDecryptor.DecryptString(Settings.Default.PasswordForProxy));
@@ -268,20 +268,20 @@ namespace CloudFileServer.View
                     {
                         // A language change that fails does not block login; the thread keeps the
                         // culture chosen on the page.
-                        CultureInfo myCI;
+                        CultureInfo culture;
                         if (this.comboBoxLanguage.SelectedItem.ToString().Equals("Japanese"))
                         {
-                            myCI = new CultureInfo(Convert.ToString("ja-JP"));
+                            culture = new CultureInfo("ja-JP");
                             // The Gregorian calendar is set explicitly for Japanese, so dates are
                             // formatted in the Western calendar.
-                            myCI.DateTimeFormat.Calendar = new GregorianCalendar();
+                            culture.DateTimeFormat.Calendar = new GregorianCalendar();
                         }
                         else
                         {
-                            myCI = new CultureInfo(Convert.ToString("en-US"));
+                            culture = new CultureInfo("en-US");
                         }
-                        Thread.CurrentThread.CurrentCulture = myCI;
-                        Thread.CurrentThread.CurrentUICulture = myCI;
+                        Thread.CurrentThread.CurrentCulture = culture;
+                        Thread.CurrentThread.CurrentUICulture = culture;
                     }
                     catch
                     {
@@ -566,17 +566,17 @@ namespace CloudFileServer.View
 
         private void comboBoxLanguage_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            CultureInfo myCI;
+            CultureInfo culture;
             if (this.comboBoxLanguage.SelectedItem.ToString().Equals("Japanese"))
             {
-                myCI = new CultureInfo(Convert.ToString("ja-JP"));
+                culture = new CultureInfo("ja-JP");
             }
             else
             {
-                myCI = new CultureInfo(Convert.ToString("en-US"));
+                culture = new CultureInfo("en-US");
             }
-            Thread.CurrentThread.CurrentCulture = myCI;
-            Thread.CurrentThread.CurrentUICulture = myCI;
+            Thread.CurrentThread.CurrentCulture = culture;
+            Thread.CurrentThread.CurrentUICulture = culture;
 
             // The labels bind to static resource properties, which raise no change notification,
             // so each binding is refreshed by hand after the culture switch.
