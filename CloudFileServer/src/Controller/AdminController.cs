@@ -65,7 +65,7 @@ namespace CloudFileServer.Controller
 
             //（Ver5.0パスワード有効期限対応）
             // パスワード有効日数
-            userEntity.PasswordExpireDate = DateTime.Now.AddDays((double)companyEntity.PasswordValidDay);
+            userEntity.PasswordExpireDate = DateTime.Now.AddDays(companyEntity.PasswordValidDay);
             userEntity.PasswordChangeDate = DateTime.Now;
 
             var mUserTable = new MUserTable(null);

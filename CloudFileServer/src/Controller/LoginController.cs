@@ -29,7 +29,7 @@ namespace CloudFileServer.Controller
         public LoginController() { }
         public LoginController(string companyCode)
         {
-            var search = SearchCompany(companyCode, false); 
+            SearchCompany(companyCode, false);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace CloudFileServer.AzureStorage.BlobStorage
                 CloudBlobContainer container = client.GetContainerReference(FullPath);
                 // DeleteIfExists returns false when the container is absent, so a missing
                 // container is not treated as an error.
-                bool result = container.DeleteIfExists();
+                container.DeleteIfExists();
             }
             catch (StorageException err)
             {
@@ -69,9 +69,8 @@ namespace CloudFileServer.AzureStorage.BlobStorage
                     else
                     {
                         apiCallRetryCounter++;
-                        // The setting is in seconds, so 1.5 becomes a 1500 ms wait; the value is
-                        // cast to Int32 after multiplying.
-                        Thread.Sleep((Int32)(Properties.Settings.Default.ApplicationRetryWaitSecond * 1000));
+                        // The setting is in seconds.
+                        Thread.Sleep(Properties.Settings.Default.ApplicationRetryWaitSecond * 1000);
                         continue;
                     }
                 }
@@ -172,7 +171,7 @@ namespace CloudFileServer.AzureStorage.BlobStorage
                     else
                     {
                         apiCallRetryCounter++;
-                        Thread.Sleep((Int32)(Properties.Settings.Default.ApplicationRetryWaitSecond * 1000));
+                        Thread.Sleep(Properties.Settings.Default.ApplicationRetryWaitSecond * 1000);
                         continue;
                     }
                 }

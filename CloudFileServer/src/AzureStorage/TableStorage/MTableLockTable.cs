@@ -86,7 +86,7 @@ namespace CloudFileServer.AzureStorage.TableStorage
                     if (mTableLockList.Count != 0)
                     {
                         // テーブル削除処理
-                        var operation = TableOperation.Delete((MTableLockEntity)mTableLockList[0]);
+                        var operation = TableOperation.Delete(mTableLockList[0]);
 
                         // 실행
                         this.ExecuteWithRetry(operation, TableProcessType.Delete);

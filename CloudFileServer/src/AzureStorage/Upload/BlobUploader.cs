@@ -111,7 +111,7 @@ namespace CloudFileServer.AzureStorage.Upload
 
                     // The key gives each block's position in the final list. The dictionary keeps
                     // growing across batches, while the other lists are reset after each batch.
-                    blockIdDictionary.Add((double)blockId, blockIdString);
+                    blockIdDictionary.Add(blockId, blockIdString);
 
                     md5s.Add(md5);
 
