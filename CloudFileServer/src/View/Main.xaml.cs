@@ -1113,8 +1113,8 @@ namespace CloudFileServer.View
         /// </summary>
         public void ExportFolderAsync(CloudFileServer.Export.ExportData export)
         {
-            MDirectoryTable mdirtbl = new MDirectoryTable(Global.SelectedBackupGenerationStorageAccountName);
-            var mdirList = mdirtbl.Search(
+            MDirectoryTable directoryTable = new MDirectoryTable(Global.SelectedBackupGenerationStorageAccountName);
+            var directories = directoryTable.Search(
                 Properties.Settings.Default.CompanyCode,
                 export.CabinetCode,
                 export.DrawerCode,
@@ -1122,13 +1122,13 @@ namespace CloudFileServer.View
                 export.ContainerName);
 
             // Entries are sorted by folder name using the culture-sensitive string.CompareTo.
-            mdirList.Sort((e1, e2) =>
+            directories.Sort((e1, e2) =>
             {
                 return e1.FolderName.CompareTo(e2.FolderName);
             });
-            if (mdirList != null && mdirList.Count >= 1)
+            if (directories != null && directories.Count >= 1)
             {
-                foreach (var mdir in mdirList)
+                foreach (var mdir in directories)
                 {
                     // マルチスレッドで処理を実行
                     Task task = Task.Run(() =>
@@ -1158,8 +1158,8 @@ namespace CloudFileServer.View
         /// </summary>
         public void CheckFolderAsync(CloudFileServer.Export.ExportData export)
         {
-            MDirectoryTable mdirtbl = new MDirectoryTable(Global.SelectedBackupGenerationStorageAccountName);
-            var mdirList = mdirtbl.Search(
+            MDirectoryTable directoryTable = new MDirectoryTable(Global.SelectedBackupGenerationStorageAccountName);
+            var directories = directoryTable.Search(
             Properties.Settings.Default.CompanyCode,
             export.CabinetCode,
             export.DrawerCode,
@@ -1168,14 +1168,14 @@ namespace CloudFileServer.View
 
             // フォルダ直下のファイルのみ存在しない場合もある
             // フォルダ直下のファイルを先頭で実施する
-            mdirList.Sort((e1, e2) =>
+            directories.Sort((e1, e2) =>
             {
                 return e1.FolderName.CompareTo(e2.FolderName);
             });
 
-            if (mdirList != null && mdirList.Count >= 1)
+            if (directories != null && directories.Count >= 1)
             {
-                foreach (var mdir in mdirList)
+                foreach (var mdir in directories)
                 {
                     // マルチスレッドで処理を実行
                     Task task = Task.Run(() =>

@@ -548,20 +548,20 @@ namespace CloudFileServer.Main.Service.Download {
 
             int endFileCount = 0;
 
-            ParallelOptions po = new ParallelOptions();
+            ParallelOptions parallelOptions = new ParallelOptions();
             // Settings.Default.ExportMaxThreadCount limits how many files in one chunk are
             // downloaded and decrypted at the same time.
-            po.MaxDegreeOfParallelism = Settings.Default.ExportMaxThreadCount;
+            parallelOptions.MaxDegreeOfParallelism = Settings.Default.ExportMaxThreadCount;
 
             var files = sourceFiles.Where(dto => dto.IsFile).ToList();
             // Files are processed in groups of CHUNK_SIZE, and the archive is saved after each
             // group. For example, 95 files give chunks of 30, 30, 30 and 5.
-            var files2 = files.Chunk(CHUNK_SIZE);
+            var fileChunks = files.Chunk(CHUNK_SIZE);
 
-            this.OutputDebugLog("【エクスポート対象】, " + targetDirPath + ", " + files.Count + ", " + files2.ToList().Count());
+            this.OutputDebugLog("【エクスポート対象】, " + targetDirPath + ", " + files.Count + ", " + fileChunks.ToList().Count());
 
-            foreach (var chunkFiles in files2) {
-                Parallel.ForEach(chunkFiles, po, (chunkFile) => {
+            foreach (var chunkFiles in fileChunks) {
+                Parallel.ForEach(chunkFiles, parallelOptions, (chunkFile) => {
 
                     string decryptPath = string.Empty;
 
@@ -806,10 +806,10 @@ namespace CloudFileServer.Main.Service.Download {
 
             // Subfolders are handled one at a time after all the files, each recursing with its
             // own parallel file pass.
-            var fldrs = sourceFiles.Where(dto => !dto.IsFile && !dto.IsParentDir).ToList();
+            var folders = sourceFiles.Where(dto => !dto.IsFile && !dto.IsParentDir).ToList();
 
-            foreach (FileDto sourceFile in fldrs) {
-                string crtPath = string.Empty;
+            foreach (FileDto sourceFile in folders) {
+                string targetFolderPath = string.Empty;
                 try {
                     if (mode == Mode.Export) {
                         var state = IsExportCompleted(_export, sourceFile.ContainerName);
@@ -839,14 +839,14 @@ namespace CloudFileServer.Main.Service.Download {
                     // below and counted as one error.
                     if (dirs.Count > 0) {
                         bool state = false;
-                        crtPath = targetDirPath + System.IO.Path.DirectorySeparatorChar + sourceFile.Name;
+                        targetFolderPath = targetDirPath + System.IO.Path.DirectorySeparatorChar + sourceFile.Name;
 
                         // Folders are always allowed here, because CheckOverwrite only checks
                         // files.
-                        if (this.CheckOverwrite(_export, zip, crtPath, sourceFile.Name, false)) {
+                        if (this.CheckOverwrite(_export, zip, targetFolderPath, sourceFile.Name, false)) {
                             if (_export.ExportType == ExportType.File) {
                                 // ディレクトリを作る
-                                if (!System.IO.Directory.Exists(crtPath)) System.IO.Directory.CreateDirectory(crtPath);
+                                if (!System.IO.Directory.Exists(targetFolderPath)) System.IO.Directory.CreateDirectory(targetFolderPath);
 
                             }
 
@@ -863,7 +863,7 @@ namespace CloudFileServer.Main.Service.Download {
                             // otherwise by drawer code, which matches the constructor.
                             var childFiles = fileManager.GetFileList(user, this.codeDrawerMap[code], dir.ContainerName, true);
 
-                            state = this.DownloadForExport(false, mode, directories, childFiles, crtPath, zip);
+                            state = this.DownloadForExport(false, mode, directories, childFiles, targetFolderPath, zip);
 
                             if (_isCanceled) {
                                 break;
@@ -890,8 +890,8 @@ namespace CloudFileServer.Main.Service.Download {
                     } else {
                         Interlocked.Increment(ref _export._errorCheckCount);
                     }
-                    ErrorFileLogging(sourceFile, crtPath);
-                    Logger.LogToLocal(ex, crtPath);
+                    ErrorFileLogging(sourceFile, targetFolderPath);
+                    Logger.LogToLocal(ex, targetFolderPath);
                 }
             }
 
