@@ -31,18 +31,18 @@ namespace CloudFileServer.Controller
         {
             try
             {
-                MUserTable mUser = null;
+                MUserTable userTable = null;
                 if (forceInServiceStorage)
                 {
                     // A null account name reaches the service storage rather than the selected
                     // backup generation.
-                    mUser = new MUserTable(null);  // ストレージアカウント名の指定なしでストレージにアクセスする
+                    userTable = new MUserTable(null);  // ストレージアカウント名の指定なしでストレージにアクセスする
                 }
                 else
                 {
-                    mUser = new MUserTable(Global.SelectedBackupGenerationStorageAccountName);
+                    userTable = new MUserTable(Global.SelectedBackupGenerationStorageAccountName);
                 }
-                List<MUserEntity> entities = mUser.Search(companyCode, userId);
+                List<MUserEntity> entities = userTable.Search(companyCode, userId);
                 // A missing user gives null, the same result as a storage error below, so callers
                 // cannot tell the two cases apart.
                 if (entities == null || entities.Count == 0)
@@ -83,18 +83,18 @@ namespace CloudFileServer.Controller
         {
             try
             {
-                MCompanyTable mCompany = null;
+                MCompanyTable companyTable = null;
                 if (forceInServiceStorage)
                 {
-                    mCompany = new MCompanyTable(null);  // ストレージアカウント名の指定なしでストレージにアクセスする
+                    companyTable = new MCompanyTable(null);  // ストレージアカウント名の指定なしでストレージにアクセスする
                 }
                 else
                 {
-                    mCompany = new MCompanyTable(Global.SelectedBackupGenerationStorageAccountName);
+                    companyTable = new MCompanyTable(Global.SelectedBackupGenerationStorageAccountName);
                 }
                 // Companies are stored under one fixed partition key from settings, with the
                 // company code used as the second key.
-                List<MCompanyEntity> entities = mCompany.Search(Settings.Default.DefaultCompanyPartitionKey, companyCode);
+                List<MCompanyEntity> entities = companyTable.Search(Settings.Default.DefaultCompanyPartitionKey, companyCode);
                 if (entities == null || entities.Count == 0)
                 {
                     Trace.TraceInformation("企業情報未登録");

@@ -327,13 +327,13 @@ namespace CloudFileServer.Controller
                     return null;
                 }
 
-                string[] retCode = new string[entities.Count];
+                string[] cabinetCodes = new string[entities.Count];
                 for (int cnt = 0; cnt < entities.Count; ++cnt)
                 {
-                    retCode[cnt] = entities[cnt].CabinetCode;
+                    cabinetCodes[cnt] = entities[cnt].CabinetCode;
                 }
 
-                return retCode;
+                return cabinetCodes;
             }
             catch (DataServiceRequestException ex)
             {

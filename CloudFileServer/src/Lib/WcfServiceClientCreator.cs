@@ -43,25 +43,25 @@ namespace CloudFileServer.Lib
 
       // With https, Transport security is used. Any other scheme uses TransportCredentialOnly, so
       // the Basic credentials set below can still be sent.
-      BasicHttpBinding bindingTypeInfo;
+      BasicHttpBinding binding;
       if (uri.Scheme == "https")
       {
-        bindingTypeInfo = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
+        binding = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
       }
       else
       {
-        bindingTypeInfo = new BasicHttpBinding(BasicHttpSecurityMode.TransportCredentialOnly);
+        binding = new BasicHttpBinding(BasicHttpSecurityMode.TransportCredentialOnly);
       }
       // Export calls get ten minutes for every phase, while the auth and version-check clients get
       // only 30 seconds for send and receive.
-      bindingTypeInfo.CloseTimeout = TimeSpan.Parse("00:10:00");
-      bindingTypeInfo.OpenTimeout = TimeSpan.Parse("00:10:00");
-      bindingTypeInfo.ReceiveTimeout = TimeSpan.Parse("00:10:00");
-      bindingTypeInfo.SendTimeout = TimeSpan.Parse("00:10:00");
-      bindingTypeInfo.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
-      bindingTypeInfo.Security.Message.ClientCredentialType = BasicHttpMessageCredentialType.UserName;
+      binding.CloseTimeout = TimeSpan.Parse("00:10:00");
+      binding.OpenTimeout = TimeSpan.Parse("00:10:00");
+      binding.ReceiveTimeout = TimeSpan.Parse("00:10:00");
+      binding.SendTimeout = TimeSpan.Parse("00:10:00");
+      binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
+      binding.Security.Message.ClientCredentialType = BasicHttpMessageCredentialType.UserName;
 
-      CabinetOperationServiceWeb.CabinetOperationServiceClient serviceClient = new CabinetOperationServiceWeb.CabinetOperationServiceClient(bindingTypeInfo, new EndpointAddress(uri));
+      CabinetOperationServiceWeb.CabinetOperationServiceClient serviceClient = new CabinetOperationServiceWeb.CabinetOperationServiceClient(binding, new EndpointAddress(uri));
 
       // ユーザ名、パスワードをセットする
       serviceClient.ClientCredentials.UserName.UserName = Global.LoginInfoUser.Username;
@@ -89,21 +89,21 @@ namespace CloudFileServer.Lib
       Uri uri = JudgeCabinetAuthServiceUri();
       // No client credential type is set, so this binding keeps the default of None and sends no
       // user name or password.
-      BasicHttpBinding bindingTypeInfo;
+      BasicHttpBinding binding;
       if (uri.Scheme == "https")
       {
-        bindingTypeInfo = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
+        binding = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
       }
       else
       {
-        bindingTypeInfo = new BasicHttpBinding(BasicHttpSecurityMode.TransportCredentialOnly);
+        binding = new BasicHttpBinding(BasicHttpSecurityMode.TransportCredentialOnly);
       }
-      bindingTypeInfo.CloseTimeout = TimeSpan.Parse("00:10:00");
-      bindingTypeInfo.OpenTimeout = TimeSpan.Parse("00:10:00");
-      bindingTypeInfo.ReceiveTimeout = TimeSpan.Parse("00:00:30");
-      bindingTypeInfo.SendTimeout = TimeSpan.Parse("00:00:30");
+      binding.CloseTimeout = TimeSpan.Parse("00:10:00");
+      binding.OpenTimeout = TimeSpan.Parse("00:10:00");
+      binding.ReceiveTimeout = TimeSpan.Parse("00:00:30");
+      binding.SendTimeout = TimeSpan.Parse("00:00:30");
 
-      CabinetAuthServiceWeb.CabinetAuthServiceClient serviceClient = new CabinetAuthServiceWeb.CabinetAuthServiceClient(bindingTypeInfo, new EndpointAddress(uri));
+      CabinetAuthServiceWeb.CabinetAuthServiceClient serviceClient = new CabinetAuthServiceWeb.CabinetAuthServiceClient(binding, new EndpointAddress(uri));
 
       holder.Add("CabinetAuthServiceClient", serviceClient);
       return serviceClient;
@@ -124,21 +124,21 @@ namespace CloudFileServer.Lib
 
       //Holderに保持していない場合は新規作成する
       Uri uri = new Uri(Properties.Settings.Default.UriAddressForLocalReleaseBuild + Properties.Settings.Default.UriAddressVersionCheckServiceName);
-      BasicHttpBinding bindingTypeInfo;
+      BasicHttpBinding binding;
       if (uri.Scheme == "https")
       {
-        bindingTypeInfo = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
+        binding = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
       }
       else
       {
-        bindingTypeInfo = new BasicHttpBinding(BasicHttpSecurityMode.TransportCredentialOnly);
+        binding = new BasicHttpBinding(BasicHttpSecurityMode.TransportCredentialOnly);
       }
-      bindingTypeInfo.CloseTimeout = TimeSpan.Parse("00:10:00");
-      bindingTypeInfo.OpenTimeout = TimeSpan.Parse("00:10:00");
-      bindingTypeInfo.ReceiveTimeout = TimeSpan.Parse("00:00:30");
-      bindingTypeInfo.SendTimeout = TimeSpan.Parse("00:00:30");
+      binding.CloseTimeout = TimeSpan.Parse("00:10:00");
+      binding.OpenTimeout = TimeSpan.Parse("00:10:00");
+      binding.ReceiveTimeout = TimeSpan.Parse("00:00:30");
+      binding.SendTimeout = TimeSpan.Parse("00:00:30");
 
-      VersionCheckServiceWeb.VersionCheckServiceClient serviceClient = new VersionCheckServiceWeb.VersionCheckServiceClient(bindingTypeInfo, new EndpointAddress(uri));
+      VersionCheckServiceWeb.VersionCheckServiceClient serviceClient = new VersionCheckServiceWeb.VersionCheckServiceClient(binding, new EndpointAddress(uri));
 
       holder.Add("VersionCheckServiceClient", serviceClient);
       return serviceClient;

@@ -176,9 +176,9 @@ namespace CloudFileServer.AzureStorage.TableStorage {
       // name.
       List<MDrawerEntity> entities = this.Search(companyCode, cabinetCode, drawerCode);
 
-      foreach (MDrawerEntity argEntity in entities) {
-        argEntity.DrawerName = newDrawerName;
-        TableOperation update = TableOperation.Merge(argEntity);
+      foreach (MDrawerEntity entity in entities) {
+        entity.DrawerName = newDrawerName;
+        TableOperation update = TableOperation.Merge(entity);
         // Each row is merged on its own; a failure part way leaves earlier rows already renamed.
         ExecuteWithRetry(update, Data.TableProcessType.Update);
       }

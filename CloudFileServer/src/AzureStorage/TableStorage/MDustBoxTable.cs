@@ -117,8 +117,8 @@ namespace CloudFileServer.AzureStorage.TableStorage {
       // the rest in place.
       List<MDustBoxEntity> entities = this.Search(companyCode, cabinetCode, drawerCode, subDrawerCode);
 
-      foreach (MDustBoxEntity argEntity in entities) {
-        TableOperation delete = TableOperation.Delete(argEntity);
+      foreach (MDustBoxEntity entity in entities) {
+        TableOperation delete = TableOperation.Delete(entity);
         ExecuteWithRetry(delete, Data.TableProcessType.Delete);
       }
     }

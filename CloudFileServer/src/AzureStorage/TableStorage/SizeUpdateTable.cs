@@ -18,8 +18,8 @@ namespace CloudFileServer.AzureStorage.TableStorage
 
         public void Add(CfsUserEntity.SizeUpdateEntity entity)
         {
-            TableOperation updateOperation = TableOperation.Insert(entity);
-            ExecuteWithRetry(updateOperation, TableProcessType.Add);
+            TableOperation insertOperation = TableOperation.Insert(entity);
+            ExecuteWithRetry(insertOperation, TableProcessType.Add);
         }
     }
 }

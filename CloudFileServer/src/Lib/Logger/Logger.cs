@@ -71,10 +71,10 @@ namespace CloudFileServer.Lib.Logger
         if (Global.LoginInfoUser != null)
         {
           // クラウド送信
-          var lae = NewLogApplicationEntity("Error", errorLog.ToString());
+          var logEntity = NewLogApplicationEntity("Error", errorLog.ToString());
 
-          var lat = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
-          lat.Add(lae);
+          var logTable = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
+          logTable.Add(logEntity);
         }
         // ローカル出力
         LogToLocal(errorLog.ToString());
@@ -115,10 +115,10 @@ namespace CloudFileServer.Lib.Logger
         if (Global.LoginInfoUser != null)
         {
           // クラウド送信
-          var lae = NewLogApplicationEntity("Debug", debugLog.ToString());
+          var logEntity = NewLogApplicationEntity("Debug", debugLog.ToString());
 
-          var lat = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
-          lat.Add(lae);
+          var logTable = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
+          logTable.Add(logEntity);
         }
 
         // ローカル出力
@@ -241,11 +241,11 @@ namespace CloudFileServer.Lib.Logger
             return;
 
           string localLog = System.IO.File.ReadAllText(Global.LocalLogFilePath, System.Text.Encoding.GetEncoding(932));
-          var lat = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
+          var logTable = new CloudFileServer.AzureStorage.TableStorage.LogApplicationTable(null);
           // テーブルの文字列項目は64KB（32K文字）までなので、分けて送信する
           for (int start = 0; start < localLog.Length; start += LOCAL_LOG_UPLOAD_LENGTH)
           {
-            lat.Add(NewLogApplicationEntity("LocalLog", localLog.Substring(start, Math.Min(LOCAL_LOG_UPLOAD_LENGTH, localLog.Length - start))));
+            logTable.Add(NewLogApplicationEntity("LocalLog", localLog.Substring(start, Math.Min(LOCAL_LOG_UPLOAD_LENGTH, localLog.Length - start))));
           }
 
           System.IO.File.Delete(Global.LocalLogFilePath);

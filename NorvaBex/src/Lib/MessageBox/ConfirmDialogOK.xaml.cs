@@ -39,11 +39,11 @@ namespace NorvaBex.Lib.MessageBox
             {
                 // The passed Icon is disposed once converted, so the caller hands it over and must
                 // not reuse it. A null value throws on Handle.
-                using (System.Drawing.Icon iconBackup = value)
+                using (System.Drawing.Icon icon = value)
                 {
                     // Int32Rect.Empty takes the whole icon; the Image element scales it to 32 x
                     // 32.
-                    this.imageIcon.Source = Imaging.CreateBitmapSourceFromHIcon(iconBackup.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    this.imageIcon.Source = Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
                 }
             }
         }

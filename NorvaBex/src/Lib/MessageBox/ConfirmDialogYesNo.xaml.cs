@@ -44,9 +44,9 @@ namespace NorvaBex.Lib.MessageBox
             {
                 // As in ConfirmDialogOK, the Icon passed in is disposed here and a null value
                 // throws.
-                using (System.Drawing.Icon iconBackup = value)
+                using (System.Drawing.Icon icon = value)
                 {
-                    this.imageIcon.Source = Imaging.CreateBitmapSourceFromHIcon(iconBackup.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    this.imageIcon.Source = Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
                 }
             }
         }
