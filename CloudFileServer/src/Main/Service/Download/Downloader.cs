@@ -432,10 +432,10 @@ namespace CloudFileServer.Main.Service.Download {
                         }
                     }
                     _mainWindow.ExportInvokeRefresh();
-                } catch (NotFoundException msg) {
-                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, msg.Message);
-                } catch (SizeOverException msg) {
-                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, msg.Message);
+                } catch (NotFoundException e) {
+                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, e.Message);
+                } catch (SizeOverException e) {
+                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, e.Message);
                 } catch (Exception ex) {
                     Logger.SendErrorLog(ex, "****ダウンロード処理で予期せぬエラー****");
                 }
@@ -482,10 +482,10 @@ namespace CloudFileServer.Main.Service.Download {
                         }
                     }
                     _mainWindow.ExportInvokeRefresh();
-                } catch (NotFoundException msg) {
-                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, msg.Message);
-                } catch (SizeOverException msg) {
-                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, msg.Message);
+                } catch (NotFoundException e) {
+                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, e.Message);
+                } catch (SizeOverException e) {
+                    CfsMessageBox.ShowWarning(Resources.MsgBoxCaption, e.Message);
                 } catch (Exception ex) {
                     Logger.SendErrorLog(ex, "****チェック処理で予期せぬエラー****");
                 }
