@@ -105,14 +105,14 @@ namespace CloudFileServer.Main.Service.Size
 
             // 現在使用中の容量を取得
             SizeCompanyTable sTable = new SizeCompanyTable(Global.SelectedBackupGenerationStorageAccountName);
-            SizeCompanyEntity size = sTable.Search(companyCode).FirstOrDefault();
+            SizeCompanyEntity companySize = sTable.Search(companyCode).FirstOrDefault();
             long usedSize = 0;
             // A company with no size row counts as using zero bytes.
-            if (size != null) usedSize = size.UsedSize;
+            if (companySize != null) usedSize = companySize.UsedSize;
 
             // 使用中の容量に増減分を加えたサイズが上限値を超過しているかをチェック
-            bool hasLimitSize = (usedSize - subtractionSize + additionSize <= limitSize);
-            if (!hasLimitSize) throw new SizeOverException(Resources.MsgCompanyLimitSizeOver);
+            bool isWithinLimit = (usedSize - subtractionSize + additionSize <= limitSize);
+            if (!isWithinLimit) throw new SizeOverException(Resources.MsgCompanyLimitSizeOver);
         }
 
         public void CheckLimitSizeCabinet(string companyCode, string cabinetCode, long additionSize, long subtractionSize)
@@ -132,8 +132,8 @@ namespace CloudFileServer.Main.Service.Size
             long usedSize = GetCabinetUsedSize(companyCode, cabinetCode);
 
             // 使用中の容量に増減分を加えたサイズが上限値を超過しているかをチェック
-            bool hasLimitSize = (usedSize - subtractionSize + additionSize <= limitSize);
-            if (!hasLimitSize) throw new SizeOverException(Resources.MsgCabinetLimitSizeOver);
+            bool isWithinLimit = (usedSize - subtractionSize + additionSize <= limitSize);
+            if (!isWithinLimit) throw new SizeOverException(Resources.MsgCabinetLimitSizeOver);
         }
 
         /// <summary>
