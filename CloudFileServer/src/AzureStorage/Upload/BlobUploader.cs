@@ -230,9 +230,9 @@ namespace CloudFileServer.AzureStorage.Upload
                                     string retryMd5 = Convert.ToBase64String((new MD5CryptoServiceProvider().ComputeHash(retryBlockData, 0, retryReadLen)));
 
                                     // 登録されているIDを消します
-                                    if (blockIdDictionary.ContainsKey(blockIdLs[counter]))
+                                    lock (blockIdDictionary)
                                     {
-                                        lock (blockIdDictionary)
+                                        if (blockIdDictionary.ContainsKey(blockIdLs[counter]))
                                         {
                                             blockIdDictionary.Remove(blockIdLs[counter]);
                                         }
