@@ -707,7 +707,7 @@ namespace CloudFileServer.View
                 this.gridLogin.Height = 407;
                 // The background image depends on both the option state and the language at the
                 // moment of the click; a later language change does not swap it.
-                if (this.comboBoxLanguage.SelectedItem.ToString().Equals("Japanese"))
+                if ("Japanese".Equals(this.comboBoxLanguage.SelectedItem))
                 {
                     this.imageBrushBackground.ImageSource = new BitmapImage(new Uri("pack://application:,,/Images/cfs_desk_user_open_ja.png"));
                 }
@@ -727,7 +727,7 @@ namespace CloudFileServer.View
             else
             {
                 this.gridLogin.Height = 339;
-                if (this.comboBoxLanguage.SelectedItem.ToString().Equals("Japanese"))
+                if ("Japanese".Equals(this.comboBoxLanguage.SelectedItem))
                 {
                     this.imageBrushBackground.ImageSource = new BitmapImage(new Uri("pack://application:,,/Images/cfs_desk_user_ja.png"));
                 }
